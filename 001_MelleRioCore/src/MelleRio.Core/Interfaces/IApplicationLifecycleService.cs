@@ -1,0 +1,9 @@
+namespace MelleRio.Core
+{
+	public interface IApplicationLifecycleService
+	{
+		bool IsFirstApplicationLaunch();
+
+		void RegisterApplicationLaunch();
+	}
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace MelleRio.Core
+{
+	public interface ICleanupService
+	{
+		Task Cleanup();
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace MelleRio.Core
+{
+	public interface IEventService
+	{
+		Task<IList<EventItem>> GetEvents();
+	}
+}

@@ -1,0 +1,7 @@
+namespace MelleRio.Core
+{
+	public interface IEventViewModelDispatcherService
+	{
+		void ShowEventWithAlarmId(string alarmId);
+	}
+}

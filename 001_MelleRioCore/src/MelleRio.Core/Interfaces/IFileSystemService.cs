@@ -1,0 +1,7 @@
+namespace MelleRio.Core
+{
+	public interface IFileSystemService
+	{
+		ulong GetFreeDiskSpaceInMegabytes ();
+	}
+}

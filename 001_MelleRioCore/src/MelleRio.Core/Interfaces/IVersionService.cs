@@ -1,0 +1,11 @@
+namespace MelleRio.Core
+{
+	public interface IVersionService
+	{
+		string CurrentVersionName { get; }
+
+		string CurrentVersionCode { get; }
+
+		string CurrentVersionString { get; }
+	}
+}

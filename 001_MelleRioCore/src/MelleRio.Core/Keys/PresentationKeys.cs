@@ -1,0 +1,7 @@
+namespace MelleRio.Core
+{
+	public static class PresentationKeys
+	{
+		public const string ChangeTabPresentationKey = "ChangeTabPresentationKey";
+	}
+}

@@ -1,0 +1,7 @@
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using Cirrious.MvvmCross.Plugins.Network.Reachability;
+
+namespace MelleRio.Core
+{
+}

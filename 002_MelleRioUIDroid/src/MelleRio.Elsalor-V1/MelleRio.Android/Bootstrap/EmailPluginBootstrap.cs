@@ -1,0 +1,10 @@
+using Cirrious.CrossCore.Plugins;
+using Cirrious.MvvmCross.Plugins.Email;
+
+namespace MelleRio.UI.Droid.Bootstrap
+{
+	public class EmailPluginBootstrap
+		: MvxPluginBootstrapAction<Cirrious.MvvmCross.Plugins.Email.PluginLoader>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Plugins;
+using QuasaDex.Resources;
+
+namespace MelleRio.UI.Droid.Bootstrap
+{
+	public class QuasaDexResourcesPluginBootstrap : MvxPluginBootstrapAction<PluginLoader>
+	{
+	}
+}
