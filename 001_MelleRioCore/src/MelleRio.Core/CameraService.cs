@@ -5,12 +5,9 @@ using System.Collections.Generic;
 using Cirrious.MvvmCross.Plugins.Network.Rest;
 using Newtonsoft.Json;
 using Cirrious.CrossCore;
-using QuasaDex.Core.Services;
-using QuasaDex.Core.WebRequests;
 using QuasaDex.Core.Caching;
 using Cirrious.MvvmCross.Plugins.File;
 using Cirrious.CrossCore.Core;
-using QuasaDex.Resources.Core.Services;
 using QuasaDex.Core.Backup;
 
 namespace MelleRio.Core

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Cirrious.CrossCore;
-using QuasaDex.Core.Services;
-using QuasaDex.Core.WebRequests;
 using System.Collections.Generic;
 using Cirrious.MvvmCross.Plugins.Network.Rest;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Cirrious.MvvmCross.Plugins.Network.Rest;
-using QuasaDex.Core.WebRequests;
 using Cirrious.CrossCore;
-using QuasaDex.Core.Services;
 
 namespace MelleRio.Core
 {

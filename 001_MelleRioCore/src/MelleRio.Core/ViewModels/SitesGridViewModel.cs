@@ -181,7 +181,7 @@ namespace MelleRio.Core
     {
       ShowViewModel<CameraListViewModel>(new
       {
-        siteId = pair.Site.SiteId, cameraId = pair.Camera.VideoInputId
+        siteId = pair.Site.SiteId, selectedVideoInputId = pair.Camera.VideoInputId
       });
       ShowViewModel<CameraDetailViewModel>(new
       {

@@ -15,7 +15,6 @@ using QuasaDex.Core.UserPreferences;
 using Newtonsoft.Json;
 using Cirrious.MvvmCross.Views;
 using Cirrious.MvvmCross.Platform;
-using QuasaDex.Core.UserPreferences.DataObjects;
 
 namespace MelleRio.Core
 {

@@ -31,7 +31,7 @@ namespace MelleRio.Core
                 try
                 {
                     // now we make a http request to retrieve a stream and then parse the contents
-                    var responseData = await _restHelperService.CreateProviderMvxRestRequest().MakeRequestForStreamAsync(_client);
+                    var responseData = await _client.MakeRequestForStreamAsync(_restHelperService.CreateProviderMvxRestRequest());
                     _provider = _restHelperService.ParseResponseFromStringDataWithKey<Provider>(responseData, "provider");
 
                     onSucceeded(_provider);

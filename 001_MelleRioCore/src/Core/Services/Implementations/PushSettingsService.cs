@@ -71,7 +71,7 @@ namespace MelleRio.Core
                 throw new ServerUnavailableException();
             }
 
-            await _restHelperService.CreateUpdatePushSettingsMvxRestRequest().MakeRequestForStreamAsync(_client);
+            await _client.MakeRequestForStreamAsync(_restHelperService.CreateUpdatePushSettingsMvxRestRequest());
         }
     }
 }

@@ -22,7 +22,7 @@ namespace MelleRio.Core
                 try
                 {
                     // now we make a stream request
-                    await _restHelperService.CreateArmSiteMvxRestRequest(siteId, armed).MakeRequestForStreamAsync(_client);
+                    await _client.MakeRequestForStreamAsync(_restHelperService.CreateArmSiteMvxRestRequest(siteId, armed));
                     onSucceeded();
                 }
                 catch (Exception e)

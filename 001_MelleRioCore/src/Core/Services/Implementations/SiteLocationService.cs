@@ -24,7 +24,7 @@ namespace MelleRio.Core
             {
                 try
                 {
-                    await _restHelperService.CreateUpdateSiteLocationMvxRestRequest(site.SiteId, site.Latitude, site.Longitude).MakeRequestForStreamAsync(_client);
+                    await _client.MakeRequestForStreamAsync(_restHelperService.CreateUpdateSiteLocationMvxRestRequest(site.SiteId, site.Latitude, site.Longitude));
                     onSucceeded();
                 }
                 catch (Exception e)

@@ -6,47 +6,8 @@ using Cirrious.CrossCore;
 
 namespace MelleRio.Core
 {
-    public abstract class AbstractSiteCameraPairCollectionViewPresentingViewModel : MelleRioViewModel
+    public abstract partial class AbstractSiteCameraPairCollectionViewPresentingViewModel : MelleRioViewModel
     {
-        #region Variables
-
-        protected readonly ICameraImageUpdateService _cameraImageUpdateService;
-        private readonly IDataPollingService _dataPollingService;
-
-        #endregion
-
-        #region Cameras
-
-        public AbstractSiteCameraPairCollectionViewPresentingViewModel(ICameraImageUpdateService cameraImageUpdateService, IDataPollingService dataPollingService)
-        {
-            _cameraImageUpdateService = cameraImageUpdateService;
-            _dataPollingService = dataPollingService;
-        }
-
-        #endregion
-
-        #region List Item Management
-
-        private IList<SiteCameraPair> cameras = null;
-
-        public IList<SiteCameraPair> Cameras
-        {
-            get
-            {
-                if (cameras == null)
-                    cameras = new List<SiteCameraPair>();
-
-                return cameras;
-            }
-            set
-            {
-                this.cameras = value;
-                this.RaisePropertyChanged(() => this.Cameras);
-            }
-        }
-
-        #endregion
-
         #region Polling
 
         private IList<int> _visibleRows;

@@ -151,7 +151,7 @@ namespace MelleRio.Core
         private void BookmarkInFileList(string filename)
         {
             lock(_fileListPreferencesKey) {
-                var fileList = _userPreferencesService.GetList<string>(_fileListPreferencesKey, new List<string>());
+                var fileList = _userPreferencesService.GetList(_fileListPreferencesKey, new List<string>());
                 if (! fileList.Contains(filename))
                 {
                     fileList.Add(filename);
@@ -183,7 +183,7 @@ namespace MelleRio.Core
         {
             return Task.Run(() => 
                 {
-                    var fileList = _userPreferencesService.GetList<string>(_fileListPreferencesKey, new List<string>());
+                    var fileList = _userPreferencesService.GetList(_fileListPreferencesKey, new List<string>());
                     foreach (var filenameToDelete in fileList)
                     {
                         _fileStore.DeleteFile(filenameToDelete);

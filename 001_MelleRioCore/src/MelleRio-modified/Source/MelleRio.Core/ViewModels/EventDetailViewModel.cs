@@ -5,7 +5,6 @@ using Cirrious.MvvmCross.Plugins.Messenger;
 using QuasaDex.Core;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
-using Cirrious.MvvmCross.Localization;
 
 namespace MelleRio.Core
 {

@@ -10,7 +10,7 @@ using QuasaDex.Core;
 
 namespace MelleRio.Core
 {
-	public class AbstractSiteCameraPairCollectionViewPresentingViewModel : MelleRioViewModel
+	public partial class AbstractSiteCameraPairCollectionViewPresentingViewModel : MelleRioViewModel
 	{
 		public AbstractSiteCameraPairCollectionViewPresentingViewModel (ICameraImageUpdateService cameraImageUpdateService, IDataPollingService dataPollingService)
 		{
@@ -110,48 +110,6 @@ namespace MelleRio.Core
 		{
 			this._cameraImageUpdateService.StopImageUpdate ();
 		}
-
-        IList<int> _visibleRows = null;
-
-        public IList<int> VisibleRows
-        {
-            get { return this._visibleRows; }
-            set
-            {
-                var newVisibleRows = new List<int>();
-                if (value != null)
-                {
-                    newVisibleRows.AddRange(value);
-                    newVisibleRows.Sort();
-                }
-
-                // I don't know why, but the set of visible rows reported by the collection view changes even if 
-                // the visible rows don't actually change (this is noticeable when the collection view is scrolled to
-                // the last row and won't move anymore). That's why we have to check if the content actually changed.
-                // If it did, we can react to the changes
-                if (!this._visibleRows.NullSafeSequenceEqual(newVisibleRows))
-                {
-                    this._visibleRows = newVisibleRows;
-                    this.UpdatePollingInformationForVisibleRows();
-                }
-            }
-        }
-
-        protected void UpdatePollingInformationForVisibleRows()
-        {
-            var newCurrentCameras = new List<Camera>();
-            if (this._visibleRows != null && this._visibleRows.Count <= this.Cameras.Count)
-            {
-                foreach (var visibleRow in this._visibleRows)
-                {
-                    var currentPair = this.Cameras[visibleRow];
-					newCurrentCameras.Add(currentPair.Camera);
-                }
-            }
-
-            this._cameraImageUpdateService.Cameras = newCurrentCameras;
-            this._dataPollingService.CurrentCameras = this._cameraImageUpdateService.Cameras;
-        }
 
 		public virtual IMvxCommand SiteCameraPairShowDetailCommand
 		{

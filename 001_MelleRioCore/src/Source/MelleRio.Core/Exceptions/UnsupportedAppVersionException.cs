@@ -1,0 +1,21 @@
+using System;
+
+namespace MelleRio.Core
+{
+	/// <summary>
+	/// Exception, which is thrown if the server does not support this app version anymore.
+	/// </summary>
+	public class UnsupportedAppVersionException : Exception
+	{
+		public UnsupportedAppVersionException(string protocolVersion, string clientId)
+			: base("Unsupported app version: protocol " + protocolVersion + ", client " + clientId)
+		{
+			ProtocolVersion = protocolVersion;
+			ClientId = clientId;
+		}
+
+		public string ProtocolVersion { get; private set; }
+
+		public string ClientId { get; private set; }
+	}
+}

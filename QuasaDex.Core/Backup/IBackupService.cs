@@ -1,0 +1,7 @@
+namespace QuasaDex.Core.Backup
+{
+	public interface IBackupService
+	{
+		void SetSkipBackupAttribute(string filename, bool skipBackup);
+	}
+}

@@ -1,0 +1,7 @@
+namespace QuasaDex.Core.Localization
+{
+	public interface IPreferredLanguageService
+	{
+		string PreferredLanguage { get; }
+	}
+}

@@ -1,0 +1,87 @@
+// Stand-in for the MvvmCross 3 plugins that the app's bootstrap classes load but whose services no project code calls
+// (Email, FieldBinding, MethodBinding, ResourceLoader, WebBrowser, Color, DownloadCache): loading them registers nothing.
+using Cirrious.CrossCore.Plugins;
+
+namespace Cirrious.MvvmCross.Plugins.Email
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.FieldBinding
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.MethodBinding
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.ResourceLoader
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.WebBrowser
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.Color
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.DownloadCache
+{
+	public class PluginLoader : IMvxPluginLoader
+	{
+		public static readonly PluginLoader Instance = new PluginLoader ();
+
+		public void EnsureLoaded ()
+		{
+		}
+	}
+}
