@@ -30,6 +30,8 @@ namespace MelleRio.Tests
 		public readonly Alerts Alerts = new Alerts();
 		public bool IsTablet;
 		public string VersionName = "1.0";
+		public ulong FreeDiskSpaceInMegabytes = 1000;
+		public string GalleryFolder { get { return Path.Combine(DataFolder, "gallery"); } }
 
 		public CoreApp(bool loggedIn = true, bool isTablet = false)
 		{
@@ -83,8 +85,8 @@ namespace MelleRio.Tests
 			Mvx.RegisterSingleton<IDeviceInfoService>(new DeviceInfo(preferences));
 			Mvx.RegisterSingleton<ILoginDataService>(new LoginData(preferences));
 			Mvx.RegisterSingleton<IBackupService>(new NoBackup());
-			Mvx.RegisterSingleton<IFileSystemService>(new FileSystem());
-			Mvx.RegisterSingleton<ICameraRollService>(new Gallery(Path.Combine(DataFolder, "gallery")));
+			Mvx.RegisterSingleton<IFileSystemService>(new FileSystem(this));
+			Mvx.RegisterSingleton<ICameraRollService>(new Gallery(GalleryFolder));
 			Mvx.RegisterSingleton<IAssetBundleService>(new Assets());
 			Mvx.LazyConstructAndRegisterSingleton<IPlatformPushService, Push>();
 			var certificates = new SelfSignedCertificateService();
@@ -159,7 +161,9 @@ namespace MelleRio.Tests
 
 		class FileSystem : IFileSystemService
 		{
-			public ulong GetFreeDiskSpaceInMegabytes() { return 1000; }
+			readonly CoreApp _app;
+			public FileSystem(CoreApp app) { _app = app; }
+			public ulong GetFreeDiskSpaceInMegabytes() { return _app.FreeDiskSpaceInMegabytes; }
 		}
 
 		public class Gallery : ICameraRollService

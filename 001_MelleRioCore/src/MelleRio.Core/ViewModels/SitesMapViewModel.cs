@@ -186,10 +186,12 @@ namespace MelleRio.Core
         }
       }
       
+      var lockedSitesWithoutLocation = SitesWithoutLocation;
+      var lockedSitesWithLocation = SitesWithLocation;
       try
       {
-        Monitor.Enter(SitesWithoutLocation);
-        Monitor.Enter(SitesWithLocation);
+        Monitor.Enter(lockedSitesWithoutLocation);
+        Monitor.Enter(lockedSitesWithLocation);
 
         var dispatcher = Mvx.Resolve<IMvxMainThreadDispatcher>();
         dispatcher.RequestMainThreadAction(() =>
@@ -217,8 +219,8 @@ namespace MelleRio.Core
       }
       finally
       {
-        Monitor.Exit(SitesWithLocation);
-        Monitor.Exit(SitesWithoutLocation);
+        Monitor.Exit(lockedSitesWithLocation);
+        Monitor.Exit(lockedSitesWithoutLocation);
       }
     }
 
