@@ -199,7 +199,7 @@ namespace MelleRio.Tests.Core
 
 				map.SiteLocationDidChange("1003", 47.5f, 11.25f);
 				Wait.Until(() => app.Server.Store.FindSite("1003").Latitude == 47.5f);
-				map.ShowSiteDetail("1001");
+				map.ShowPopover(map.SitesWithLocation.First(s => s.SiteId == "1001"), 0, 0, 0, 0);
 				Assert.Equal("1001", app.Views.Last<CameraListViewModel>().ParameterValues["siteId"]);
 			}
 		}
@@ -337,6 +337,7 @@ namespace MelleRio.Tests.Core
 
 				info.ItemSelectedCommand.Execute(info.Items[4]);
 				var imprint = app.Views.Load<ImprintViewModel>(app.Views.Last<ImprintViewModel>());
+				Wait.Until(() => imprint.HtmlString != null);
 				Assert.Contains("<h1>Imprint</h1>", imprint.HtmlString);
 				Assert.Equal(new[] { "info_item_imprint", "info_item_licenses" }, app.Views.Show<InfoListViewModel>(new { asRootRequiringBackAction = true }).Items.Select(i => i.Title));
 			}

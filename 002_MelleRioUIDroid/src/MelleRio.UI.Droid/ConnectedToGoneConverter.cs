@@ -1,6 +1,6 @@
 using System;
 using Android.Views;
-using MelleRio.Core.Camera;
+using static MelleRio.Core.Camera;
 using Cirrious.CrossCore.Converters;
 
 namespace MelleRio.UI.Droid

@@ -49,6 +49,12 @@ namespace MelleRio.UI.Droid
 			AddAccount(Username, Password, ServerUrl);
 		}
 
+		public override void ResetPassword()
+		{
+			base.ResetPassword();
+			DeleteAccount();
+		}
+
 		#endregion
 
 		#region implemented abstract members of AbstractLoginDataService

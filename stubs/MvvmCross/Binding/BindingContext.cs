@@ -196,10 +196,15 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 			return this;
 		}
 
-		/// <summary>Runs the action each time the source changes, through the "Object" binding of an Action&lt;object&gt;.</summary>
+		/// <summary>Runs the action each time the source changes (not for the value it has when the set is applied), through the "Object" binding of an Action&lt;object&gt;.</summary>
 		public MvxFluentBindingDescription<TTarget, TSource> WhenSourceChanges (Action action)
 		{
-			Target = new Action<object> (value => action ());
+			var applied = false;
+			Target = new Action<object> (value => {
+				if (applied)
+					action ();
+				applied = true;
+			});
 			Description.TargetName = "Object";
 			return this;
 		}

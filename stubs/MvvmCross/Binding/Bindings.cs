@@ -281,6 +281,9 @@ namespace Cirrious.MvvmCross.Binding.Bindings
 			var underlying = Nullable.GetUnderlyingType (type) ?? type;
 			if (underlying.IsEnum)
 				return value is string ? Enum.Parse (underlying, (string)value) : Enum.ToObject (underlying, value);
+			// only simple values are converted; anything else reaches the target as it is
+			if (!underlying.IsPrimitive && underlying != typeof(decimal))
+				return value;
 			return Convert.ChangeType (value, underlying, CultureInfo.InvariantCulture);
 		}
 

@@ -23,7 +23,12 @@ namespace Cirrious.MvvmCross.Platform
 		public virtual void InitializePrimary ()
 		{
 			Mvx.Reset ();
+			InitializePlatformPrimary ();
 			InitializeFirstChance ();
+		}
+
+		protected virtual void InitializePlatformPrimary ()
+		{
 		}
 
 		public virtual void InitializeSecondary ()

@@ -31,5 +31,21 @@ namespace MelleRio.Core
 			get { return _state; }
 			set { _state = value; }
 		}
+
+		// The matrix is stored row by row: scale x, skew x, translation x, skew y, scale y, translation y, ...
+		public float GetScale()
+		{
+			return _state[0];
+		}
+
+		public float GetTranslationX()
+		{
+			return _state[2];
+		}
+
+		public float GetTranslationY()
+		{
+			return _state[5];
+		}
 	}
 }

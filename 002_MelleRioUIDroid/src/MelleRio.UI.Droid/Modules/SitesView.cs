@@ -88,7 +88,7 @@ namespace MelleRio.UI.Droid
 
         protected override int MenuDrawerResourceId
         {
-            get { return Resource.Layout.sites_view_menu_drawer; }
+            get { return Resource.Id.sites_view_menu_drawer; }
         }
 
         private InfoListView InfoListView

@@ -6,8 +6,6 @@ using Android.Runtime;
 using Android.Widget;
 using MelleRio.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.MvvmCross.Binding.Droid.Binders;
-using Cirrious.MvvmCross.Binding.Droid.NativeControls;
 using Object = Java.Lang.Object;
 using System.Collections.Generic;
 using Android.Views;

@@ -1,4 +1,5 @@
 using System.Text;
+using System.Threading.Tasks;
 
 namespace MelleRio.Core
 {
@@ -18,9 +19,9 @@ namespace MelleRio.Core
 
         protected abstract string AssetName { get; }
 
-        public override void Start()
+        public override async void Start()
         {
-            HtmlString = Encoding.UTF8.GetString(_assetBundleService.ReadData(AssetName));
+            HtmlString = await Task.Run(() => Encoding.UTF8.GetString(_assetBundleService.ReadData(AssetName)));
         }
 
         public string HtmlString

@@ -92,7 +92,10 @@ namespace MelleRio.Core
             var newPassword = Password;
             _userPasswordService.ValidateAndChangeUserPassword(newPassword, () =>
             {
+                // the stored login gets the new password
+                _loginDataService.ResetPassword();
                 _loginDataService.Password = newPassword;
+                _loginDataService.SaveAccount();
                 InvokeOnMainThread(() =>
                 {
                     ChangePasswordInProcess = false;

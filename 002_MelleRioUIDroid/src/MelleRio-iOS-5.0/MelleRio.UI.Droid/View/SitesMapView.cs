@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -183,7 +184,7 @@ namespace MelleRio.UI.Droid
 
 		public bool OnMarkerClick(Marker marker)
 		{
-			ViewModel.ShowSiteDetail (marker.Snippet);
+			ViewModel.ShowPopover (ViewModel.SitesWithLocation.First (site => site.SiteId == marker.Snippet), 0, 0, 0, 0);
 			return true;
 		}
 

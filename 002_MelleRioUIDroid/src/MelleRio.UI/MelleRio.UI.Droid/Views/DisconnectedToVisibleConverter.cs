@@ -1,6 +1,6 @@
 using Android.Views;
 using MelleRio.Core;
-using MelleRio.Core.Camera;
+using static MelleRio.Core.Camera;
 using System;
 using System.Globalization;
 using Cirrious.CrossCore.Converters;

@@ -1,5 +1,5 @@
 using Android.Views;
-using MelleRio.Core.Camera;
+using static MelleRio.Core.Camera;
 using System;
 using System.Globalization;
 using Cirrious.CrossCore.Converters;

@@ -1,0 +1,66 @@
+// Part of the plain stand-in for the Android host (Mono.Android): Android.App.ActionBar, one per activity, holding its title, subtitle, visibility and home settings.
+using Android.Runtime;
+
+namespace Android.App
+{
+	[Register("android/app/ActionBar")]
+	public class ActionBar : Java.Lang.Object
+	{
+		internal ActionBar()
+		{
+			IsShowing = true;
+		}
+
+		public virtual string Title { get; set; }
+
+		public virtual string Subtitle { get; set; }
+
+		public bool IsShowing { get; private set; }
+
+		// Host: whether the up (home) button shows, and whether home is clickable.
+		public bool DisplayHomeAsUpEnabled { get; private set; }
+
+		public bool HomeButtonEnabled { get; private set; }
+
+		public bool DisplayShowHomeEnabled { get; private set; } = true;
+
+		public bool DisplayShowTitleEnabled { get; private set; } = true;
+
+		public int IconResourceId { get; private set; }
+
+		public virtual void Show()
+		{
+			IsShowing = true;
+		}
+
+		public virtual void Hide()
+		{
+			IsShowing = false;
+		}
+
+		public virtual void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
+		{
+			DisplayHomeAsUpEnabled = showHomeAsUp;
+		}
+
+		public virtual void SetHomeButtonEnabled(bool enabled)
+		{
+			HomeButtonEnabled = enabled;
+		}
+
+		public virtual void SetDisplayShowHomeEnabled(bool showHome)
+		{
+			DisplayShowHomeEnabled = showHome;
+		}
+
+		public virtual void SetDisplayShowTitleEnabled(bool showTitle)
+		{
+			DisplayShowTitleEnabled = showTitle;
+		}
+
+		public virtual void SetIcon(int resId)
+		{
+			IconResourceId = resId;
+		}
+	}
+}

@@ -1,0 +1,60 @@
+// Part of the plain stand-in for the Android host (Mono.Android): Android.OS.Environment (the "sdcard" folder), StatFs (real free space) and IBinder.
+using System.IO;
+
+namespace Android.OS
+{
+	public static class Environment
+	{
+		public const string DirectoryPictures = "Pictures";
+		public const string DirectoryMovies = "Movies";
+		public const string DirectoryDcim = "DCIM";
+		public const string DirectoryDownloads = "Download";
+		public const string DirectoryMusic = "Music";
+		public const string MediaMounted = "mounted";
+
+		public static Java.IO.File ExternalStorageDirectory
+		{
+			get { return new Java.IO.File(Android.App.ActivityThread.SdCardPath); }
+		}
+
+		public static string ExternalStorageState
+		{
+			get { return MediaMounted; }
+		}
+
+		public static Java.IO.File GetExternalStoragePublicDirectory(string type)
+		{
+			return new Java.IO.File(Path.Combine(Android.App.ActivityThread.SdCardPath, type ?? ""));
+		}
+	}
+
+	public class StatFs : Java.Lang.Object
+	{
+		const long Block = 4096;
+		readonly long _available;
+		readonly long _total;
+
+		public StatFs(string path)
+		{
+			var dir = path;
+			while (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
+				dir = Path.GetDirectoryName(dir);
+			if (string.IsNullOrEmpty(dir))
+				throw new Java.Lang.IllegalArgumentException("Invalid path: " + path);
+			var drive = new DriveInfo(Path.GetFullPath(dir));
+			_available = drive.AvailableFreeSpace;
+			_total = drive.TotalSize;
+		}
+
+		public long BlockSizeLong { get { return Block; } }
+		public long AvailableBlocksLong { get { return _available / Block; } }
+		public long BlockCountLong { get { return _total / Block; } }
+		public long AvailableBytes { get { return AvailableBlocksLong * Block; } }
+		public int BlockSize { get { return (int)Block; } }
+		public int AvailableBlocks { get { return (int)System.Math.Min(int.MaxValue, AvailableBlocksLong); } }
+	}
+
+	public interface IBinder
+	{
+	}
+}
