@@ -67,8 +67,11 @@ namespace MelleRio.Tests.Droid
 				ActivityThread.Invoke(() => app.Find<ListView>(Resource.Id.sitesViewList).GetChildAt(0).FindViewById(Resource.Id.mehrButton).PerformClick());
 				app.WaitFor(() => Shown(app).Single() is CameraListView);
 				app.WaitFor(() => app.Find<ListView>(Resource.Id.cameraListView)?.ChildCount == 3);
+				Assert.False(ActivityThread.Invoke(() => ActivityThread.GetOptionsMenu(app.Current).FindItem(Resource.Id.menu_sites_grid_screenshot) != null));
 				app.Item(Resource.Id.cameraListView, 1);
 				app.WaitFor(() => Shown(app).Single() is CameraDetailView);
+				app.WaitFor(() => ActivityThread.GetOptionsMenu(app.Current).FindItem(Resource.Id.menu_sites_grid_screenshot).IsEnabled);
+				Assert.Equal("3", ActivityThread.Invoke(() => ((BadgeableImageView)MenuItemCompat.GetActionView(ActivityThread.GetOptionsMenu(app.Current).FindItem(Resource.Id.menu_sites_grid_events))).Text));
 
 				ActivityThread.PressBack();
 				app.WaitFor(() => Shown(app).Single() is CameraListView);
@@ -95,6 +98,14 @@ namespace MelleRio.Tests.Droid
 				Assert.Equal(ViewStates.Visible, ActivityThread.Invoke(() => app.Current.FindViewById(Resource.Id.sites_view_region1).Visibility));
 				Assert.Empty(Shown(app).OfType<CameraListView>());
 				Assert.Empty(Shown(app).OfType<CameraDetailView>());
+
+				// the full width map clears the split's list and detail
+				app.Item(Resource.Id.sitesGridView, 0);
+				app.WaitFor(() => Shown(app).OfType<CameraDetailView>().Any());
+				OpenDrawerItem(app, 1);
+				app.WaitFor(() => Shown(app).OfType<SitesMapView>().Any());
+				Assert.Equal(new[] { typeof(SitesMapView) }, Shown(app).Select(f => f.GetType()));
+				Assert.Equal(ViewStates.Visible, ActivityThread.Invoke(() => app.Current.FindViewById(Resource.Id.sites_view_region1).Visibility));
 			}
 		}
 
