@@ -194,5 +194,30 @@ namespace MelleRio.Tests.Core
 				Assert.StartsWith(app.Resolve<IMvxFileStore>().NativePath("temp"), image.FileUrl);
 			}
 		}
+
+		[Fact]
+		public void TheSharedHelpersHashAndReadCertificatesOnce()
+		{
+			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", new QuasaDex.Shared.Security.CryptographyService().GenerateSHA1Hash("abc"));
+			var certificates = new QuasaDex.Shared.Security.CertificateDataService();
+			var data = File.ReadAllBytes(Path.Combine(Paths.Root, "002_MelleRioUIDroid/Assets/sitemonitor_ca.crt"));
+			var certificate = certificates.CertificateFromCertFile("ca", data);
+			Assert.Contains("Site Monitor Test CA", certificate.Subject);
+			Assert.Same(certificate, certificates.CertificateFromCertFile("ca"));
+		}
+
+		[Fact]
+		public void ThePollingGoesRoundTheCamerasAndKeepsItsPlaceWhenTheListChanges()
+		{
+			var scheduling = new CameraSchedulingService();
+			Camera a = new Camera { VideoInputId = "a" }, b = new Camera { VideoInputId = "b" }, c = new Camera { VideoInputId = "c" };
+			Assert.Null(scheduling.GetNextCamera());
+			scheduling.Cameras = new[] { a, b, c };
+			Assert.Equal(new[] { a, b, c, a }, new[] { scheduling.GetNextCamera(), scheduling.GetNextCamera(), scheduling.GetNextCamera(), scheduling.GetNextCamera() });
+			scheduling.Cameras = new[] { c, new Camera { VideoInputId = "b" } };
+			Assert.Equal("b", scheduling.GetNextCamera().VideoInputId);
+			scheduling.Cameras = new[] { c };
+			Assert.Equal(c, scheduling.GetNextCamera());
+		}
 	}
 }
