@@ -26,7 +26,6 @@ namespace DroidHost
 		const string Commands = "type, tap, item, menu, button, back, drawer, push, notification, marker, drag, mapcenter, page, pinch, rotate, wait, screen, crash, quit";
 
 		static ScreenPrinter _printer;
-		static int _toastsSeen;
 		static long _httpRequests;
 		static Android.Content.Res.Orientation _orientation = Android.Content.Res.Orientation.Portrait;
 
@@ -92,7 +91,6 @@ namespace DroidHost
 					Console.WriteLine("> " + line);
 					if (line == "quit")
 						break;
-					_toastsSeen = ActivityThread.Toasts.Count;
 					string error;
 					try {
 						error = Run(line);
@@ -146,12 +144,12 @@ namespace DroidHost
 		static string Settle()
 		{
 			ActivityThread.WaitForIdle(TimeSpan.FromSeconds(5));
-			var screen = ActivityThread.Invoke(() => _printer.Render(_toastsSeen));
+			var screen = ActivityThread.Invoke(() => _printer.Render());
 			var deadline = DateTime.UtcNow.AddSeconds(3);
 			while (DateTime.UtcNow < deadline) {
 				Thread.Sleep(150);
 				ActivityThread.WaitForIdle(TimeSpan.FromSeconds(1));
-				var next = ActivityThread.Invoke(() => _printer.Render(_toastsSeen));
+				var next = ActivityThread.Invoke(() => _printer.Render());
 				if (next == screen && Interlocked.Read(ref _httpRequests) <= 0)
 					break;
 				screen = next;

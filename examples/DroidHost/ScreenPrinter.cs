@@ -1,4 +1,4 @@
-// examples/DroidHost: the screen as plain text (activity, fragments, menu, drawer, visible views, dialogs, toasts,
+// examples/DroidHost: the screen as plain text (activity, fragments, menu, drawer, visible views, dialogs,
 // notifications), and the view look-ups the commands use. Everything here runs on the app's main thread.
 using System;
 using System.Collections.Generic;
@@ -106,7 +106,7 @@ namespace DroidHost
 
 		#region The screen (main thread)
 
-		public string Render(int toastsSeen)
+		public string Render()
 		{
 			var sb = new StringBuilder();
 			var activities = ActivityThread.Activities;
@@ -154,8 +154,6 @@ namespace DroidHost
 				}
 				AppendView(sb, dialog.Window.DecorView, 1);
 			}
-			foreach (var toast in ActivityThread.Toasts.Skip(toastsSeen))
-				sb.Append("TOAST ").AppendLine(Quote(toast.Text));
 			var notifications = ActivityThread.Notifications;
 			for (var i = 0; i < notifications.Count; i++)
 				sb.Append("NOTIFICATION [").Append(i + 1).Append("] ").Append(Quote(notifications[i].ContentTitle)).Append(": ").AppendLine(Quote(notifications[i].ContentText));

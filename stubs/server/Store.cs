@@ -26,9 +26,7 @@ namespace SiteMonitor.Server
 
 	public sealed class SiteRecord
 	{
-		public const int AlwaysArmed = 0;
 		public const int ManuallyArmed = 1;
-		public const int ArmedByInput = 2;
 
 		public string SiteId { get; set; }
 		public string Name { get; set; }
@@ -67,7 +65,6 @@ namespace SiteMonitor.Server
 	public sealed class ProtocolSupport
 	{
 		public const string Supported = "SUPPORTED";
-		public const string Deprecated = "DEPRECATED";
 		public const string Unsupported = "UNSUPPORTED";
 
 		/// <summary>The protocol versions served; any other gets UNSUPPORTED.</summary>

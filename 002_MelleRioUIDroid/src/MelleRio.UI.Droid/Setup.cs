@@ -55,7 +55,6 @@ namespace MelleRio.UI.Droid
 			Mvx.LazyConstructAndRegisterSingleton<ILoginDataService, LoginDataService>();
 			Mvx.LazyConstructAndRegisterSingleton<IAssetBundleService, AssetBundleService>();
 			Mvx.LazyConstructAndRegisterSingleton<ICertificateDataService, CertificateDataService>();
-			Mvx.LazyConstructAndRegisterSingleton<ICryptographyService, CryptographyService>();
 			Mvx.LazyConstructAndRegisterSingleton<ISelfSignedCertificateService, SelfSignedCertificateService>();
 		}
 

@@ -111,12 +111,6 @@ namespace Android.Accounts
 			return account == null ? null : entries.FirstOrDefault(e => e.Name == account.Name && e.Type == account.Type);
 		}
 
-		public Account[] GetAccounts()
-		{
-			lock (_lock)
-				return Load().Select(e => new Account(e.Name, e.Type)).ToArray();
-		}
-
 		public Account[] GetAccountsByType(string type)
 		{
 			lock (_lock)
@@ -163,44 +157,12 @@ namespace Android.Accounts
 			}
 		}
 
-		public void SetPassword(Account account, string password)
-		{
-			lock (_lock) {
-				var entries = Load();
-				var entry = Find(entries, account);
-				if (entry == null)
-					return;
-				entry.Password = password;
-				Save(entries);
-			}
-		}
-
-		public void ClearPassword(Account account)
-		{
-			SetPassword(account, null);
-		}
-
 		public string GetUserData(Account account, string key)
 		{
 			lock (_lock) {
 				var entry = Find(Load(), account);
 				string value;
 				return entry != null && entry.UserData.TryGetValue(key, out value) ? value : null;
-			}
-		}
-
-		public void SetUserData(Account account, string key, string value)
-		{
-			lock (_lock) {
-				var entries = Load();
-				var entry = Find(entries, account);
-				if (entry == null)
-					return;
-				if (value == null)
-					entry.UserData.Remove(key);
-				else
-					entry.UserData[key] = value;
-				Save(entries);
 			}
 		}
 	}

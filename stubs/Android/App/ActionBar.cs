@@ -17,14 +17,8 @@ namespace Android.App
 
 		public bool IsShowing { get; private set; }
 
-		// Host: whether the up (home) button shows, and whether home is clickable.
+		// Host: whether the up (home) button shows.
 		public bool DisplayHomeAsUpEnabled { get; private set; }
-
-		public bool HomeButtonEnabled { get; private set; }
-
-		public bool DisplayShowHomeEnabled { get; private set; } = true;
-
-		public bool DisplayShowTitleEnabled { get; private set; } = true;
 
 		public int IconResourceId { get; private set; }
 
@@ -41,21 +35,6 @@ namespace Android.App
 		public virtual void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
 		{
 			DisplayHomeAsUpEnabled = showHomeAsUp;
-		}
-
-		public virtual void SetHomeButtonEnabled(bool enabled)
-		{
-			HomeButtonEnabled = enabled;
-		}
-
-		public virtual void SetDisplayShowHomeEnabled(bool showHome)
-		{
-			DisplayShowHomeEnabled = showHome;
-		}
-
-		public virtual void SetDisplayShowTitleEnabled(bool showTitle)
-		{
-			DisplayShowTitleEnabled = showTitle;
 		}
 
 		public virtual void SetIcon(int resId)

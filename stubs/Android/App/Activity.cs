@@ -1,5 +1,4 @@
 // Part of the plain stand-in for the Android host (Mono.Android): Android.App.Activity, its lifecycle (driven by ActivityThread), content view, options menu and action bar.
-using System;
 using System.Reflection;
 using Android.Content;
 using Android.Content.Res;
@@ -13,7 +12,6 @@ namespace Android.App
 	public class Activity : ContextThemeWrapper
 	{
 		internal const int StateDestroyed = -1;
-		internal const int StateInitialized = 0;
 		internal const int StateCreated = 1;
 		internal const int StateStarted = 2;
 		internal const int StateResumed = 3;
@@ -28,10 +26,6 @@ namespace Android.App
 		{
 		}
 
-		protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal int State { get; set; }
 
 		internal ActivityFlags LaunchFlags { get; set; }
@@ -41,7 +35,6 @@ namespace Android.App
 			Application = application;
 			Intent = intent;
 			LaunchFlags = intent.Flags;
-			AttachBaseContextInternal(application);
 		}
 
 		public Application Application { get; private set; }
@@ -73,11 +66,6 @@ namespace Android.App
 					_window = new Window(this, false);
 				return _window;
 			}
-		}
-
-		public IWindowManager WindowManager
-		{
-			get { return (IWindowManager)GetSystemService(WindowService); }
 		}
 
 		public LayoutInflater LayoutInflater
@@ -132,11 +120,6 @@ namespace Android.App
 			Window.SetContentView(view, null);
 		}
 
-		public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-		{
-			Window.SetContentView(view, @params);
-		}
-
 		public View FindViewById(int id)
 		{
 			return Window.FindViewById(id);
@@ -155,14 +138,6 @@ namespace Android.App
 		#endregion
 
 		#region Threading and navigation
-
-		public void RunOnUiThread(Action action)
-		{
-			if (ActivityThread.IsMainThread)
-				action();
-			else
-				ActivityThread.Post(action);
-		}
 
 		public override void StartActivity(Intent intent)
 		{

@@ -51,9 +51,6 @@ namespace Android.App
 		static readonly List<Activity> _activities = new List<Activity>();
 		static readonly List<Dialog> _dialogs = new List<Dialog>();
 		static readonly List<Notification> _notifications = new List<Notification>();
-		static readonly List<Toast> _toasts = new List<Toast>();
-		static readonly List<Intent> _externalIntents = new List<Intent>();
-		static readonly List<KeyValuePair<string, string>> _scannedFiles = new List<KeyValuePair<string, string>>();
 		static readonly Dictionary<Type, Service> _services = new Dictionary<Type, Service>();
 		static Assembly _appAssembly;
 		static Configuration _configuration;
@@ -150,9 +147,6 @@ namespace Android.App
 					dialog.Dismiss();
 				lock (_lock) {
 					_notifications.Clear();
-					_toasts.Clear();
-					_externalIntents.Clear();
-					_scannedFiles.Clear();
 				}
 				Application.OnTerminate();
 				Application = null;
@@ -315,12 +309,6 @@ namespace Android.App
 			}
 		}
 
-		// The exception kept when StartOptions.CrashOnUncaughtException is false (null when none).
-		public static Exception UncaughtException
-		{
-			get { return _uncaught; }
-		}
-
 		internal static void OnUncaughtException(Exception ex)
 		{
 			if (_crashProcess)
@@ -386,8 +374,6 @@ namespace Android.App
 				return;
 			var type = ResolveComponent(intent, typeof(Activity));
 			if (type == null) {
-				lock (_lock)
-					_externalIntents.Add(intent);
 				return;
 			}
 			var attribute = type.GetCustomAttribute<ActivityAttribute>(false);
@@ -677,31 +663,12 @@ namespace Android.App
 			});
 		}
 
-		public static void PressDialogButton(int index)
-		{
-			Invoke(() => {
-				var dialog = TopAlert();
-				dialog.PressButton(dialog.Buttons[index]);
-			});
-		}
-
 		static AlertDialog TopAlert()
 		{
 			var dialog = _dialogs.LastOrDefault() as AlertDialog;
 			if (dialog == null)
 				throw new InvalidOperationException("No alert dialog is shown");
 			return dialog;
-		}
-
-		public static IReadOnlyList<Toast> Toasts
-		{
-			get { lock (_lock) return _toasts.ToList(); }
-		}
-
-		internal static void RecordToast(Toast toast)
-		{
-			lock (_lock)
-				_toasts.Add(toast);
 		}
 
 		public static IReadOnlyList<Notification> Notifications
@@ -723,12 +690,6 @@ namespace Android.App
 				_notifications.RemoveAll(n => n.Id == id && n.Tag == tag);
 		}
 
-		internal static void CancelAllNotifications()
-		{
-			lock (_lock)
-				_notifications.Clear();
-		}
-
 		// Taps a posted notification: sends its content intent, and removes it when it auto-cancels.
 		public static void OpenNotification(Notification notification)
 		{
@@ -740,32 +701,9 @@ namespace Android.App
 			});
 		}
 
-		// Intents no activity of the app handles (e.g. ACTION_VIEW of a URL): what Android would hand to another app.
-		public static IReadOnlyList<Intent> ExternalIntents
-		{
-			get { lock (_lock) return _externalIntents.ToList(); }
-		}
-
-		// Files given to MediaScannerConnection.ScanFile (path, mime type), i.e. added to the gallery.
-		public static IReadOnlyList<KeyValuePair<string, string>> ScannedMediaFiles
-		{
-			get { lock (_lock) return _scannedFiles.ToList(); }
-		}
-
-		internal static void RecordScannedFile(string path, string mimeType)
-		{
-			lock (_lock)
-				_scannedFiles.Add(new KeyValuePair<string, string>(path, mimeType));
-		}
-
 		#endregion
 
 		#region Services and push
-
-		public static void StartService(Intent intent)
-		{
-			StartServiceFrom(Application, intent);
-		}
 
 		internal static ComponentName StartServiceFrom(Context from, Intent intent)
 		{
@@ -780,7 +718,6 @@ namespace Android.App
 				if (!_services.TryGetValue(type, out service)) {
 					service = (Service)CreateInstance(type);
 					service.Application = Application;
-					service.AttachBaseContextInternal(Application);
 					_services[type] = service;
 					service.OnCreate();
 				}

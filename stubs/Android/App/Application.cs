@@ -1,5 +1,4 @@
 // Part of the plain stand-in for the Android host (Mono.Android): Android.App.Application, the app's context, and Android.Views.ContextThemeWrapper.
-using System;
 using System.Threading;
 using Android.Content;
 using Android.Content.Res;
@@ -11,10 +10,6 @@ namespace Android.App
 	public class Application : ContextWrapper
 	{
 		public Application() : base(null)
-		{
-		}
-
-		protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -60,10 +55,6 @@ namespace Android.Views
 		}
 
 		public ContextThemeWrapper(Context @base, int themeResId) : base(@base)
-		{
-		}
-
-		protected ContextThemeWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}

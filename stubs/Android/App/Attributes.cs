@@ -42,11 +42,7 @@ namespace Android.App
 
 		public string[] Actions { get; private set; }
 		public string[] Categories { get; set; }
-		public string DataScheme { get; set; }
-		public string DataHost { get; set; }
-		public string DataMimeType { get; set; }
 		public string Label { get; set; }
-		public int Priority { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
@@ -69,9 +65,6 @@ namespace Android.App
 		public string Label { get; set; }
 		public string Icon { get; set; }
 		public string Theme { get; set; }
-		public bool AllowBackup { get; set; }
-		public bool Debuggable { get; set; }
-		public bool LargeHeap { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
@@ -93,6 +86,5 @@ namespace Android.App
 	public sealed class PermissionAttribute : Attribute
 	{
 		public string Name { get; set; }
-		public Protection ProtectionLevel { get; set; }
 	}
 }

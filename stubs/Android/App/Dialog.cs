@@ -55,29 +55,14 @@ namespace Android.App
 			Title = title;
 		}
 
-		public void SetTitle(int titleId)
-		{
-			Title = _context.Resources.GetString(titleId);
-		}
-
 		public void SetCancelable(bool flag)
 		{
 			Cancelable = flag;
 		}
 
-		public void SetCanceledOnTouchOutside(bool cancel)
-		{
-		}
-
 		public void SetContentView(View view)
 		{
 			Window.SetContentView(view, null);
-		}
-
-		public void SetContentView(int layoutResID)
-		{
-			Window.ContentParent.RemoveAllViews();
-			LayoutInflater.From(_context).Inflate(layoutResID, Window.ContentParent);
 		}
 
 		public View FindViewById(int id)
@@ -167,12 +152,6 @@ namespace Android.App
 			Message = message;
 		}
 
-		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
-		{
-			_buttons.RemoveAll(b => (int)b.Which == whichButton);
-			_buttons.Add(new DialogButton((DialogButtonType)whichButton, text, handler));
-		}
-
 		// Runs the button's handler, then dismisses (as a click on the button does).
 		internal void PressButton(DialogButton button)
 		{
@@ -187,16 +166,11 @@ namespace Android.App
 			string _title;
 			string _message;
 			bool _cancelable = true;
-			View _view;
 			readonly List<DialogButton> _buttons = new List<DialogButton>();
 
 			public Builder(Context context)
 			{
 				_context = context;
-			}
-
-			public Builder(Context context, int theme) : this(context)
-			{
 			}
 
 			public Context Context
@@ -205,12 +179,9 @@ namespace Android.App
 			}
 
 			public Builder SetTitle(string title) { _title = title; return this; }
-			public Builder SetTitle(int titleId) { _title = _context.Resources.GetString(titleId); return this; }
 			public Builder SetMessage(string message) { _message = message; return this; }
-			public Builder SetMessage(int messageId) { _message = _context.Resources.GetString(messageId); return this; }
 			public Builder SetCancelable(bool cancelable) { _cancelable = cancelable; return this; }
 			public Builder SetIcon(int iconId) { return this; }
-			public Builder SetView(View view) { _view = view; return this; }
 
 			Builder Button(DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler)
 			{
@@ -220,12 +191,8 @@ namespace Android.App
 			}
 
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Positive, text, handler); }
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Positive, _context.Resources.GetString(textId), handler); }
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Negative, text, handler); }
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Negative, _context.Resources.GetString(textId), handler); }
 			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Neutral, text, handler); }
-			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) { return Button(DialogButtonType.Neutral, _context.Resources.GetString(textId), handler); }
-
 			public AlertDialog Create()
 			{
 				var dialog = new AlertDialog(_context);
@@ -233,8 +200,6 @@ namespace Android.App
 				dialog.SetMessage(_message);
 				dialog.SetCancelable(_cancelable);
 				dialog._buttons.AddRange(_buttons);
-				if (_view != null)
-					dialog.SetContentView(_view);
 				return dialog;
 			}
 

@@ -17,28 +17,16 @@ namespace Android.App
 		ForegroundService = 64
 	}
 
-	[Flags]
-	public enum NotificationDefaults
-	{
-		All = -1,
-		Sound = 1,
-		Vibrate = 2,
-		Lights = 4
-	}
-
 	public class Notification : Java.Lang.Object
 	{
 		public PendingIntent ContentIntent { get; set; }
 		public NotificationFlags Flags { get; set; }
-		public NotificationDefaults Defaults { get; set; }
 		public int Icon { get; set; }
 		public long When { get; set; }
 
 		// Host: what it shows, and under which id/tag it was posted.
 		public string ContentTitle { get; internal set; }
 		public string ContentText { get; internal set; }
-		public string BigText { get; internal set; }
-		public string TickerText { get; internal set; }
 		public int Id { get; internal set; }
 		public string Tag { get; internal set; }
 	}
@@ -72,11 +60,6 @@ namespace Android.App
 		{
 			ActivityThread.CancelNotification(tag, id);
 		}
-
-		public void CancelAll()
-		{
-			ActivityThread.CancelAllNotifications();
-		}
 	}
 
 	[Flags]
@@ -92,25 +75,18 @@ namespace Android.App
 	public sealed class PendingIntent : Java.Lang.Object
 	{
 		readonly Context _context;
-		readonly bool _service;
 
-		PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags, bool service)
+		PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
 			_context = context;
 			RequestCode = requestCode;
 			Intent = new Intent(intent);
 			Flags = flags;
-			_service = service;
 		}
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
-			return new PendingIntent(context, requestCode, intent, flags, false);
-		}
-
-		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-		{
-			return new PendingIntent(context, requestCode, intent, flags, true);
+			return new PendingIntent(context, requestCode, intent, flags);
 		}
 
 		// Host: what it will start.
@@ -121,12 +97,8 @@ namespace Android.App
 		public void Send()
 		{
 			var intent = new Intent(Intent);
-			if (_service) {
-				_context.StartService(intent);
-			} else {
-				intent.AddFlags(ActivityFlags.NewTask);
-				ActivityThread.StartActivityFrom(_context.ApplicationContext ?? _context, intent);
-			}
+			intent.AddFlags(ActivityFlags.NewTask);
+			ActivityThread.StartActivityFrom(_context.ApplicationContext ?? _context, intent);
 		}
 
 		public void Cancel()

@@ -30,10 +30,6 @@ namespace Android.App
 		{
 		}
 
-		protected Service(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal int LastStartId;
 
 		public Application Application { get; internal set; }
@@ -58,11 +54,6 @@ namespace Android.App
 
 		public abstract IBinder OnBind(Intent intent);
 
-		public void StopSelf()
-		{
-			ActivityThread.Post(() => ActivityThread.StopService(this));
-		}
-
 		public void StopSelf(int startId)
 		{
 			ActivityThread.Post(() => {
@@ -82,21 +73,6 @@ namespace Android.App
 		{
 		}
 
-		protected IntentService(string name)
-		{
-			Name = name;
-		}
-
-		protected IntentService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		internal string Name { get; private set; }
-
-		public void SetIntentRedelivery(bool enabled)
-		{
-		}
-
 		protected abstract void OnHandleIntent(Intent intent);
 
 		public override void OnCreate()
@@ -108,7 +84,7 @@ namespace Android.App
 		{
 			if (_queue == null) {
 				_queue = new BlockingCollection<Tuple<Intent, int>>();
-				_worker = new Thread(Work) { IsBackground = true, Name = "IntentService[" + (Name ?? GetType().Name) + "]" };
+				_worker = new Thread(Work) { IsBackground = true, Name = "IntentService[" + GetType().Name + "]" };
 				_worker.Start();
 			}
 			ActivityThread.ServiceWorkStarted();

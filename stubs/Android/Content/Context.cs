@@ -15,15 +15,10 @@ namespace Android.Content
 		public const string NotificationService = "notification";
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string AccountService = "account";
-		public const string InputMethodService = "input_method";
 
 		LayoutInflater _inflater;
 
 		protected Context()
-		{
-		}
-
-		protected Context(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -62,19 +57,6 @@ namespace Android.Content
 			get { return Dir(Path.Combine(ActivityThread.AppDataPath, "files")); }
 		}
 
-		public virtual Java.IO.File CacheDir
-		{
-			get { return Dir(Path.Combine(ActivityThread.AppDataPath, "cache")); }
-		}
-
-		public virtual Java.IO.File GetExternalFilesDir(string type)
-		{
-			var path = Path.Combine(ActivityThread.SdCardPath, "Android", "data", PackageName, "files");
-			if (!string.IsNullOrEmpty(type))
-				path = Path.Combine(path, type);
-			return Dir(path);
-		}
-
 		static Java.IO.File Dir(string path)
 		{
 			Directory.CreateDirectory(path);
@@ -99,8 +81,6 @@ namespace Android.Content
 				return NotificationManager.Instance;
 			case AccountService:
 				return Android.Accounts.AccountManager.Get(this);
-			case InputMethodService:
-				return Android.Views.InputMethods.InputMethodManager.Instance;
 			default:
 				return null;
 			}
@@ -109,16 +89,6 @@ namespace Android.Content
 		public virtual void StartActivity(Intent intent)
 		{
 			ActivityThread.StartActivityFrom(this, intent);
-		}
-
-		public void StartActivity(Type type)
-		{
-			StartActivity(new Intent(this, type));
-		}
-
-		public virtual ComponentName StartService(Intent service)
-		{
-			return ActivityThread.StartServiceFrom(this, service);
 		}
 
 		public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs)
@@ -139,25 +109,8 @@ namespace Android.Content
 
 	public class ContextWrapper : Context
 	{
-		Context _base;
-
 		public ContextWrapper(Context @base)
 		{
-			_base = @base;
-		}
-
-		protected ContextWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		public Context BaseContext
-		{
-			get { return _base; }
-		}
-
-		internal void AttachBaseContextInternal(Context @base)
-		{
-			_base = @base;
 		}
 	}
 
@@ -177,11 +130,6 @@ namespace Android.Content
 		public string PackageName { get; private set; }
 
 		public string ClassName { get; private set; }
-
-		public string ShortClassName
-		{
-			get { return ClassName.Substring(ClassName.LastIndexOf('.') + 1); }
-		}
 
 		internal Type ManagedType { get; set; }
 

@@ -94,12 +94,4 @@ namespace Android.Content.PM
 		SingleTask = 2,
 		SingleInstance = 3
 	}
-
-	public enum Protection
-	{
-		Normal = 0,
-		Dangerous = 1,
-		Signature = 2,
-		SignatureOrSystem = 3
-	}
 }

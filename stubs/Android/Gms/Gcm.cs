@@ -8,9 +8,6 @@ namespace Android.Gms.Gcm
 	public class GoogleCloudMessaging : Java.Lang.Object
 	{
 		public const string MessageTypeMessage = "gcm";
-		public const string MessageTypeDeleted = "deleted_messages";
-		public const string MessageTypeSendError = "send_error";
-		public const string MessageTypeSendEvent = "send_event";
 
 		static readonly object _lock = new object();
 

@@ -16,9 +16,7 @@ namespace Android.Gms.Maps
 	{
 		GoogleMap _map;
 
-		public MapView(Context context) : base(context) { }
 		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public MapView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
 		public GoogleMap Map
 		{
@@ -61,11 +59,6 @@ namespace Android.Gms.Maps
 
 	public static class CameraUpdateFactory
 	{
-		public static CameraUpdate NewLatLng(LatLng latLng)
-		{
-			return new CameraUpdate(p => new CameraPosition(latLng, p.Zoom, p.Tilt, p.Bearing));
-		}
-
 		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom)
 		{
 			return new CameraUpdate(p => new CameraPosition(latLng, zoom, p.Tilt, p.Bearing));
@@ -77,26 +70,6 @@ namespace Android.Gms.Maps
 			var span = Math.Max(bounds.Northeast.Longitude - bounds.Southwest.Longitude, (bounds.Northeast.Latitude - bounds.Southwest.Latitude) * 2);
 			var zoom = span <= 1e-6 ? GoogleMap.MaxZoom : (float)Math.Max(GoogleMap.MinZoom, Math.Min(GoogleMap.MaxZoom, Math.Log(360.0 / span, 2)));
 			return new CameraUpdate(p => new CameraPosition(bounds.Center, zoom, p.Tilt, p.Bearing));
-		}
-
-		public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition)
-		{
-			return new CameraUpdate(p => cameraPosition);
-		}
-
-		public static CameraUpdate ZoomTo(float zoom)
-		{
-			return new CameraUpdate(p => new CameraPosition(p.Target, zoom, p.Tilt, p.Bearing));
-		}
-
-		public static CameraUpdate ZoomIn()
-		{
-			return new CameraUpdate(p => new CameraPosition(p.Target, Math.Min(GoogleMap.MaxZoom, p.Zoom + 1), p.Tilt, p.Bearing));
-		}
-
-		public static CameraUpdate ZoomOut()
-		{
-			return new CameraUpdate(p => new CameraPosition(p.Target, Math.Max(GoogleMap.MinZoom, p.Zoom - 1), p.Tilt, p.Bearing));
 		}
 	}
 
@@ -141,8 +114,6 @@ namespace Android.Gms.Maps
 
 		public CameraPosition CameraPosition { get; private set; }
 
-		public bool MyLocationEnabled { get; set; }
-
 		public void SetOnMarkerClickListener(IOnMarkerClickListener listener) { _markerClickListener = listener; }
 		public void SetOnMarkerDragListener(IOnMarkerDragListener listener) { _markerDragListener = listener; }
 		public void SetOnCameraChangeListener(IOnCameraChangeListener listener) { _cameraChangeListener = listener; }
@@ -162,12 +133,6 @@ namespace Android.Gms.Maps
 		public void Clear()
 		{
 			_markers.Clear();
-		}
-
-		public void MoveCamera(CameraUpdate update)
-		{
-			CameraPosition = update.Apply(CameraPosition);
-			PostCameraChange(null);
 		}
 
 		public void AnimateCamera(CameraUpdate update)
@@ -338,31 +303,6 @@ namespace Android.Gms.Maps.Model
 		}
 	}
 
-	public sealed class BitmapDescriptor : Java.Lang.Object
-	{
-		internal BitmapDescriptor(string description)
-		{
-			Description = description;
-		}
-
-		// Host: what the icon is ("default", "hue 210", "resource 0x7f...").
-		public string Description { get; private set; }
-	}
-
-	public static class BitmapDescriptorFactory
-	{
-		public const float HueRed = 0f;
-		public const float HueOrange = 30f;
-		public const float HueYellow = 60f;
-		public const float HueGreen = 120f;
-		public const float HueAzure = 210f;
-		public const float HueBlue = 240f;
-
-		public static BitmapDescriptor DefaultMarker() { return new BitmapDescriptor("default"); }
-		public static BitmapDescriptor DefaultMarker(float hue) { return new BitmapDescriptor("hue " + hue); }
-		public static BitmapDescriptor FromResource(int resourceId) { return new BitmapDescriptor("resource 0x" + resourceId.ToString("x")); }
-	}
-
 	public sealed class MarkerOptions : Java.Lang.Object
 	{
 		public LatLng Position { get; private set; }
@@ -370,14 +310,12 @@ namespace Android.Gms.Maps.Model
 		public string Snippet { get; private set; }
 		public bool IsDraggable { get; private set; }
 		public bool IsVisible { get; private set; } = true;
-		public BitmapDescriptor Icon { get; private set; }
 
 		public MarkerOptions SetPosition(LatLng position) { Position = position; return this; }
 		public MarkerOptions SetTitle(string title) { Title = title; return this; }
 		public MarkerOptions SetSnippet(string snippet) { Snippet = snippet; return this; }
 		public MarkerOptions Draggable(bool draggable) { IsDraggable = draggable; return this; }
 		public MarkerOptions Visible(bool visible) { IsVisible = visible; return this; }
-		public MarkerOptions InvokeIcon(BitmapDescriptor icon) { Icon = icon; return this; }
 	}
 
 	public sealed class Marker : Java.Lang.Object
@@ -393,7 +331,6 @@ namespace Android.Gms.Maps.Model
 			Snippet = options.Snippet;
 			Draggable = options.IsDraggable;
 			Visible = options.IsVisible;
-			Icon = options.Icon;
 		}
 
 		public string Id { get; private set; }
@@ -402,20 +339,6 @@ namespace Android.Gms.Maps.Model
 		public string Snippet { get; set; }
 		public bool Draggable { get; set; }
 		public bool Visible { get; set; }
-		public BitmapDescriptor Icon { get; private set; }
-
-		public void SetIcon(BitmapDescriptor icon)
-		{
-			Icon = icon;
-		}
-
-		public void ShowInfoWindow()
-		{
-		}
-
-		public void HideInfoWindow()
-		{
-		}
 
 		public void Remove()
 		{
@@ -439,30 +362,5 @@ namespace Android.Gms.Common
 		}
 
 		public int ErrorCode { get; private set; }
-	}
-
-	public sealed class ConnectionResult : Java.Lang.Object
-	{
-		public const int Success = 0;
-		public const int ServiceMissing = 1;
-		public const int ServiceVersionUpdateRequired = 2;
-		public const int ServiceDisabled = 3;
-
-		ConnectionResult()
-		{
-		}
-	}
-
-	public static class GooglePlayServicesUtil
-	{
-		public static int IsGooglePlayServicesAvailable(Android.Content.Context context)
-		{
-			return ConnectionResult.Success;
-		}
-
-		public static bool IsUserRecoverableError(int errorCode)
-		{
-			return false;
-		}
 	}
 }

@@ -14,23 +14,6 @@ namespace Android.Graphics
 			_argb = argb;
 		}
 
-		public Color(byte r, byte g, byte b) : this(r, g, b, (byte)255)
-		{
-		}
-
-		public Color(byte r, byte g, byte b, byte a)
-		{
-			_argb = (a << 24) | (r << 16) | (g << 8) | b;
-		}
-
-		public Color(int r, int g, int b) : this((byte)r, (byte)g, (byte)b, (byte)255)
-		{
-		}
-
-		public Color(int r, int g, int b, int a) : this((byte)r, (byte)g, (byte)b, (byte)a)
-		{
-		}
-
 		public byte A { get { return (byte)((_argb >> 24) & 0xff); } }
 		public byte R { get { return (byte)((_argb >> 16) & 0xff); } }
 		public byte G { get { return (byte)((_argb >> 8) & 0xff); } }
@@ -39,16 +22,6 @@ namespace Android.Graphics
 		public int ToArgb()
 		{
 			return _argb;
-		}
-
-		public static Color Argb(int alpha, int red, int green, int blue)
-		{
-			return new Color(red, green, blue, alpha);
-		}
-
-		public static Color Rgb(int red, int green, int blue)
-		{
-			return new Color(red, green, blue);
 		}
 
 		static readonly Dictionary<string, int> Named = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) {
@@ -92,12 +65,7 @@ namespace Android.Graphics
 		public static Color Black { get { return new Color(unchecked((int)0xff000000)); } }
 		public static Color White { get { return new Color(unchecked((int)0xffffffff)); } }
 		public static Color Gray { get { return new Color(unchecked((int)0xff888888)); } }
-		public static Color DarkGray { get { return new Color(unchecked((int)0xff444444)); } }
-		public static Color LightGray { get { return new Color(unchecked((int)0xffcccccc)); } }
-		public static Color Red { get { return new Color(unchecked((int)0xffff0000)); } }
-		public static Color Green { get { return new Color(unchecked((int)0xff00ff00)); } }
 		public static Color Blue { get { return new Color(unchecked((int)0xff0000ff)); } }
-		public static Color Yellow { get { return new Color(unchecked((int)0xffffff00)); } }
 		public static Color Transparent { get { return new Color(0); } }
 
 		public bool Equals(Color other) { return _argb == other._argb; }

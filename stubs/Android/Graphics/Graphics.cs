@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the Android host (Mono.Android): Android.Graphics Bitmap/BitmapFactory (real image sizes from file headers, no pixels), Matrix (real 3x3 math), PointF, RectF, drawables.
+// Part of the plain stand-in for the Android host (Mono.Android): Android.Graphics Bitmap/BitmapFactory (real image sizes from file headers, no pixels), Matrix (real 3x3 math), PointF, drawables.
 using System;
 using System.IO;
 
@@ -6,11 +6,10 @@ namespace Android.Graphics
 {
 	public sealed class Bitmap : Java.Lang.Object
 	{
-		internal Bitmap(int width, int height, byte[] data, string path)
+		internal Bitmap(int width, int height, string path)
 		{
 			Width = width;
 			Height = height;
-			Data = data;
 			Path = path;
 		}
 
@@ -21,41 +20,11 @@ namespace Android.Graphics
 		// Where the image came from (file path or resource file), for the host's printing.
 		public string Path { get; private set; }
 
-		internal byte[] Data { get; private set; }
-
 		public bool IsRecycled { get; private set; }
 
 		public void Recycle()
 		{
 			IsRecycled = true;
-		}
-
-		// Writes the encoded bytes it was decoded from (no re-encoding here).
-		public bool Compress(CompressFormat format, int quality, Stream stream)
-		{
-			if (Data == null)
-				return false;
-			stream.Write(Data, 0, Data.Length);
-			return true;
-		}
-
-		public sealed class CompressFormat : Java.Lang.Object
-		{
-			public static readonly CompressFormat Jpeg = new CompressFormat("JPEG");
-			public static readonly CompressFormat Png = new CompressFormat("PNG");
-			public static readonly CompressFormat Webp = new CompressFormat("WEBP");
-
-			readonly string _name;
-
-			CompressFormat(string name)
-			{
-				_name = name;
-			}
-
-			public override string ToString()
-			{
-				return _name;
-			}
 		}
 
 		public override string ToString()
@@ -87,37 +56,6 @@ namespace Android.Graphics
 			return Decode(File.ReadAllBytes(pathName), pathName, opts);
 		}
 
-		public static Bitmap DecodeStream(Stream stream)
-		{
-			if (stream == null)
-				return null;
-			using (var memory = new MemoryStream()) {
-				stream.CopyTo(memory);
-				return Decode(memory.ToArray(), null, null);
-			}
-		}
-
-		public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
-		{
-			return DecodeByteArray(data, offset, length, null);
-		}
-
-		public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
-		{
-			var copy = new byte[length];
-			Array.Copy(data, offset, copy, 0, length);
-			return Decode(copy, null, opts);
-		}
-
-		public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
-		{
-			string type, name;
-			if (!res.Table.TryGetName(id, out type, out name))
-				return null;
-			var path = res.Table.FindFile(type, name, res.Configuration, ".png", ".jpg", ".jpeg", ".gif", ".9.png");
-			return path == null ? null : DecodeFile(path);
-		}
-
 		static Bitmap Decode(byte[] data, string path, Options opts)
 		{
 			int width, height;
@@ -134,7 +72,7 @@ namespace Android.Graphics
 				if (opts.InJustDecodeBounds)
 					return null;
 			}
-			return new Bitmap(width, height, data, path);
+			return new Bitmap(width, height, path);
 		}
 
 		// PNG, JPEG and GIF headers.
@@ -186,26 +124,11 @@ namespace Android.Graphics
 
 	public class Matrix : Java.Lang.Object
 	{
-		public const int MscaleX = 0;
-		public const int MskewX = 1;
-		public const int MtransX = 2;
-		public const int MskewY = 3;
-		public const int MscaleY = 4;
-		public const int MtransY = 5;
-		public const int Mpersp0 = 6;
-		public const int Mpersp1 = 7;
-		public const int Mpersp2 = 8;
-
 		readonly float[] _v = new float[9];
 
 		public Matrix()
 		{
 			Reset();
-		}
-
-		public Matrix(Matrix src)
-		{
-			Set(src);
 		}
 
 		public bool IsIdentity
@@ -247,20 +170,6 @@ namespace Android.Graphics
 			_v[4] = sy;
 		}
 
-		public void SetScale(float sx, float sy, float px, float py)
-		{
-			SetScale(sx, sy);
-			_v[2] = px - sx * px;
-			_v[5] = py - sy * py;
-		}
-
-		public void SetTranslate(float dx, float dy)
-		{
-			Reset();
-			_v[2] = dx;
-			_v[5] = dy;
-		}
-
 		static float[] Multiply(float[] a, float[] b)
 		{
 			var r = new float[9];
@@ -297,29 +206,6 @@ namespace Android.Graphics
 			return true;
 		}
 
-		public bool PreScale(float sx, float sy)
-		{
-			Array.Copy(Multiply(_v, Scale(sx, sy, 0, 0)), _v, 9);
-			return true;
-		}
-
-		public bool PreTranslate(float dx, float dy)
-		{
-			Array.Copy(Multiply(_v, Translate(dx, dy)), _v, 9);
-			return true;
-		}
-
-		public void MapPoints(float[] pts)
-		{
-			for (var i = 0; i + 1 < pts.Length; i += 2) {
-				var x = pts[i];
-				var y = pts[i + 1];
-				var w = _v[6] * x + _v[7] * y + _v[8];
-				pts[i] = (_v[0] * x + _v[1] * y + _v[2]) / w;
-				pts[i + 1] = (_v[3] * x + _v[4] * y + _v[5]) / w;
-			}
-		}
-
 		public override string ToString()
 		{
 			return "Matrix{[" + string.Join(", ", _v) + "]}";
@@ -332,20 +218,8 @@ namespace Android.Graphics
 		{
 		}
 
-		public PointF(float x, float y)
-		{
-			X = x;
-			Y = y;
-		}
-
 		public float X { get; set; }
 		public float Y { get; set; }
-
-		public void Set(float x, float y)
-		{
-			X = x;
-			Y = y;
-		}
 
 		public void Set(PointF p)
 		{
@@ -354,30 +228,6 @@ namespace Android.Graphics
 		}
 	}
 
-	public class RectF : Java.Lang.Object
-	{
-		public RectF()
-		{
-		}
-
-		public RectF(float left, float top, float right, float bottom)
-		{
-			Left = left;
-			Top = top;
-			Right = right;
-			Bottom = bottom;
-		}
-
-		public float Left { get; set; }
-		public float Top { get; set; }
-		public float Right { get; set; }
-		public float Bottom { get; set; }
-
-		public float Width() { return Right - Left; }
-		public float Height() { return Bottom - Top; }
-		public float CenterX() { return (Left + Right) / 2; }
-		public float CenterY() { return (Top + Bottom) / 2; }
-	}
 }
 
 namespace Android.Graphics.Drawables

@@ -12,20 +12,6 @@ namespace Java.IO
 			_path = pathname;
 		}
 
-		public File(string parent, string child)
-		{
-			_path = System.IO.Path.Combine(parent ?? "", child);
-		}
-
-		public File(File parent, string child) : this(parent == null ? null : parent.Path, child)
-		{
-		}
-
-		public string Path
-		{
-			get { return _path; }
-		}
-
 		public string AbsolutePath
 		{
 			get { return System.IO.Path.GetFullPath(_path); }
@@ -41,22 +27,9 @@ namespace Java.IO
 			get { return System.IO.Path.GetDirectoryName(AbsolutePath); }
 		}
 
-		public bool IsDirectory
-		{
-			get { return Directory.Exists(_path); }
-		}
-
 		public bool Exists()
 		{
 			return System.IO.File.Exists(_path) || Directory.Exists(_path);
-		}
-
-		public bool Mkdirs()
-		{
-			if (Directory.Exists(_path))
-				return false;
-			Directory.CreateDirectory(_path);
-			return true;
 		}
 
 		public bool Delete()
@@ -80,7 +53,6 @@ namespace Java.IO
 
 	public class IOException : Java.Lang.Exception
 	{
-		public IOException() { }
 		public IOException(string message) : base(message) { }
 	}
 

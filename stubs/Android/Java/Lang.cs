@@ -15,11 +15,6 @@ namespace Java.Lang
 			_handle = new IntPtr(Interlocked.Increment(ref _nextHandle));
 		}
 
-		protected Object(IntPtr handle, JniHandleOwnership transfer)
-		{
-			_handle = handle != IntPtr.Zero ? handle : new IntPtr(Interlocked.Increment(ref _nextHandle));
-		}
-
 		public IntPtr Handle
 		{
 			get { return _handle; }
@@ -38,58 +33,30 @@ namespace Java.Lang
 
 	public class Throwable : System.Exception
 	{
-		public Throwable() { }
 		public Throwable(string message) : base(message) { }
 		public Throwable(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class Exception : Throwable
 	{
-		public Exception() { }
 		public Exception(string message) : base(message) { }
 		public Exception(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class RuntimeException : Exception
 	{
-		public RuntimeException() { }
 		public RuntimeException(string message) : base(message) { }
 		public RuntimeException(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class IllegalStateException : RuntimeException
 	{
-		public IllegalStateException() { }
 		public IllegalStateException(string message) : base(message) { }
 	}
 
 	public class IllegalArgumentException : RuntimeException
 	{
-		public IllegalArgumentException() { }
 		public IllegalArgumentException(string message) : base(message) { }
-	}
-
-	public interface IRunnable
-	{
-		void Run();
-	}
-
-	public class Runnable : Object, IRunnable
-	{
-		readonly Action _action;
-
-		public Runnable() { }
-
-		public Runnable(Action handler)
-		{
-			_action = handler;
-		}
-
-		public virtual void Run()
-		{
-			if (_action != null)
-				_action();
-		}
 	}
 
 	public sealed class Boolean : Object
@@ -99,11 +66,6 @@ namespace Java.Lang
 		public Boolean(bool value)
 		{
 			_value = value;
-		}
-
-		public bool BooleanValue()
-		{
-			return _value;
 		}
 
 		public override string ToString()

@@ -10,11 +10,6 @@ namespace Android.Net
 			return new StringUri(uriString);
 		}
 
-		public static Uri FromFile(Java.IO.File file)
-		{
-			return new StringUri("file://" + file.AbsolutePath);
-		}
-
 		public abstract string Scheme { get; }
 		public abstract string Host { get; }
 		public abstract string Path { get; }

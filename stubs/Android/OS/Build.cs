@@ -5,13 +5,10 @@ namespace Android.OS
 	{
 		public static string Manufacturer { get; internal set; } = "LGE";
 		public static string Model { get; internal set; } = "Nexus 5";
-		public static string Brand { get { return Manufacturer; } }
-		public static string Device { get { return Model; } }
 
 		public static class VERSION
 		{
 			public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.Lollipop; } }
-			public static string Release { get { return "5.0.2"; } }
 		}
 	}
 

@@ -39,19 +39,9 @@ namespace Android.OS
 				_values[pair.Key] = pair.Value;
 		}
 
-		public bool ContainsKey(string key)
-		{
-			return _values.ContainsKey(key);
-		}
-
 		public ICollection<string> KeySet()
 		{
 			return new List<string>(_values.Keys);
-		}
-
-		public void Remove(string key)
-		{
-			_values.Remove(key);
 		}
 
 		public Java.Lang.Object Get(string key)
@@ -64,26 +54,9 @@ namespace Android.OS
 			return value as Java.Lang.Object ?? new BoxedValue(value);
 		}
 
-		internal object GetRaw(string key)
-		{
-			object value;
-			_values.TryGetValue(key, out value);
-			return value;
-		}
-
-		internal void PutRaw(string key, object value)
-		{
-			_values[key] = value;
-		}
-
 		public void PutString(string key, string value) { _values[key] = value; }
 		public void PutBoolean(string key, bool value) { _values[key] = value; }
 		public void PutInt(string key, int value) { _values[key] = value; }
-		public void PutLong(string key, long value) { _values[key] = value; }
-		public void PutFloat(string key, float value) { _values[key] = value; }
-		public void PutDouble(string key, double value) { _values[key] = value; }
-		public void PutBundle(string key, Bundle value) { _values[key] = value; }
-		public void PutStringArray(string key, string[] value) { _values[key] = value; }
 
 		public string GetString(string key)
 		{
@@ -120,17 +93,6 @@ namespace Android.OS
 			return _values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
 		}
 
-		public long GetLong(string key)
-		{
-			return GetLong(key, 0L);
-		}
-
-		public long GetLong(string key, long defaultValue)
-		{
-			object value;
-			return _values.TryGetValue(key, out value) && value is long ? (long)value : defaultValue;
-		}
-
 		public float GetFloat(string key)
 		{
 			return GetFloat(key, 0f);
@@ -151,18 +113,6 @@ namespace Android.OS
 		{
 			object value;
 			return _values.TryGetValue(key, out value) && value is double ? (double)value : defaultValue;
-		}
-
-		public Bundle GetBundle(string key)
-		{
-			object value;
-			return _values.TryGetValue(key, out value) ? value as Bundle : null;
-		}
-
-		public string[] GetStringArray(string key)
-		{
-			object value;
-			return _values.TryGetValue(key, out value) ? value as string[] : null;
 		}
 
 		public override string ToString()

@@ -7,19 +7,10 @@ namespace Android.OS
 	{
 		public const string DirectoryPictures = "Pictures";
 		public const string DirectoryMovies = "Movies";
-		public const string DirectoryDcim = "DCIM";
-		public const string DirectoryDownloads = "Download";
-		public const string DirectoryMusic = "Music";
-		public const string MediaMounted = "mounted";
 
 		public static Java.IO.File ExternalStorageDirectory
 		{
 			get { return new Java.IO.File(Android.App.ActivityThread.SdCardPath); }
-		}
-
-		public static string ExternalStorageState
-		{
-			get { return MediaMounted; }
 		}
 
 		public static Java.IO.File GetExternalStoragePublicDirectory(string type)
@@ -32,7 +23,6 @@ namespace Android.OS
 	{
 		const long Block = 4096;
 		readonly long _available;
-		readonly long _total;
 
 		public StatFs(string path)
 		{
@@ -43,15 +33,10 @@ namespace Android.OS
 				throw new Java.Lang.IllegalArgumentException("Invalid path: " + path);
 			var drive = new DriveInfo(Path.GetFullPath(dir));
 			_available = drive.AvailableFreeSpace;
-			_total = drive.TotalSize;
 		}
 
 		public long BlockSizeLong { get { return Block; } }
 		public long AvailableBlocksLong { get { return _available / Block; } }
-		public long BlockCountLong { get { return _total / Block; } }
-		public long AvailableBytes { get { return AvailableBlocksLong * Block; } }
-		public int BlockSize { get { return (int)Block; } }
-		public int AvailableBlocks { get { return (int)System.Math.Min(int.MaxValue, AvailableBlocksLong); } }
 	}
 
 	public interface IBinder

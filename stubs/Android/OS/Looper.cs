@@ -211,21 +211,9 @@ namespace Android.OS
 			return true;
 		}
 
-		public bool Post(Java.Lang.IRunnable r)
-		{
-			_looper.Enqueue(r.Run, 0, r);
-			return true;
-		}
-
 		public bool PostDelayed(Action action, long delayMillis)
 		{
 			_looper.Enqueue(action, delayMillis, action);
-			return true;
-		}
-
-		public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis)
-		{
-			_looper.Enqueue(r.Run, delayMillis, r);
 			return true;
 		}
 
@@ -234,9 +222,5 @@ namespace Android.OS
 			_looper.Remove(action);
 		}
 
-		public void RemoveCallbacks(Java.Lang.IRunnable r)
-		{
-			_looper.Remove(r);
-		}
 	}
 }

@@ -13,24 +13,7 @@ namespace Android.Runtime
 			Name = name;
 		}
 
-		public RegisterAttribute(string name, string signature, string connector)
-		{
-			Name = name;
-			Signature = signature;
-			Connector = connector;
-		}
-
 		public string Name { get; set; }
-		public string Signature { get; set; }
-		public string Connector { get; set; }
-		public bool DoNotGenerateAcw { get; set; }
-	}
-
-	public enum JniHandleOwnership
-	{
-		DoNotTransfer = 0,
-		TransferLocalRef = 1,
-		TransferGlobalRef = 2
 	}
 
 	public interface IJavaObject : IDisposable

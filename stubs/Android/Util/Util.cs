@@ -236,7 +236,6 @@ namespace Android.Util
 
 	public class AndroidException : Java.Lang.Exception
 	{
-		public AndroidException() { }
 		public AndroidException(string message) : base(message) { }
 	}
 
@@ -253,10 +252,8 @@ namespace Android.Util
 			return args == null || args.Length == 0 ? format : string.Format(format, args);
 		}
 
-		public static int Verbose(string tag, string format, params object[] args) { return Write("V", tag, Format(format, args)); }
 		public static int Debug(string tag, string format, params object[] args) { return Write("D", tag, Format(format, args)); }
 		public static int Info(string tag, string format, params object[] args) { return Write("I", tag, Format(format, args)); }
-		public static int Warn(string tag, string format, params object[] args) { return Write("W", tag, Format(format, args)); }
 		public static int Error(string tag, string format, params object[] args) { return Write("E", tag, Format(format, args)); }
 	}
 }

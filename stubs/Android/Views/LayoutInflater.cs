@@ -56,16 +56,6 @@ namespace Android.Views
 
 		public IFactory2 Factory2 { get; set; }
 
-		public void SetFactory(IFactory factory)
-		{
-			Factory = factory;
-		}
-
-		public void SetFactory2(IFactory2 factory)
-		{
-			Factory2 = factory;
-		}
-
 		public virtual LayoutInflater CloneInContext(Context newContext)
 		{
 			return new LayoutInflater(this, newContext);

@@ -40,11 +40,6 @@ namespace Android.Views
 			return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, _xs = new[] { x }, _ys = new[] { y } };
 		}
 
-		public static MotionEvent Obtain(MotionEvent other)
-		{
-			return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, _xs = (float[])other._xs.Clone(), _ys = (float[])other._ys.Clone() };
-		}
-
 		// A touch with several pointers (host-made, e.g. a pinch): pointer i is at (xs[i], ys[i]).
 		public static MotionEvent ObtainMultiPointer(long downTime, long eventTime, MotionEventActions action, float[] xs, float[] ys)
 		{
@@ -72,17 +67,10 @@ namespace Android.Views
 			get { return _xs.Length; }
 		}
 
-		public int GetPointerId(int pointerIndex)
-		{
-			return pointerIndex;
-		}
-
 		public float GetX() { return _xs[0]; }
 		public float GetY() { return _ys[0]; }
 		public float GetX(int pointerIndex) { return _xs[pointerIndex]; }
 		public float GetY(int pointerIndex) { return _ys[pointerIndex]; }
-		public float RawX { get { return _xs[0]; } }
-		public float RawY { get { return _ys[0]; } }
 
 		public void SetLocation(float x, float y)
 		{
@@ -131,8 +119,6 @@ namespace Android.Views
 		public bool IsInProgress { get; private set; }
 		public float FocusX { get; private set; }
 		public float FocusY { get; private set; }
-		public float CurrentSpan { get { return _currSpan; } }
-		public float PreviousSpan { get { return _prevSpan; } }
 
 		public float ScaleFactor
 		{

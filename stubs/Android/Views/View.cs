@@ -1,6 +1,5 @@
 // Part of the plain stand-in for the Android host (Mono.Android): Android.Views.View, the base of every view; holds its state, raises its events, is measured but never drawn.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -38,7 +37,6 @@ namespace Android.Views
 		Context _context;
 		ViewStates _visibility = ViewStates.Visible;
 		ViewGroup.LayoutParams _layoutParams;
-		Dictionary<int, Java.Lang.Object> _keyedTags;
 		EventHandler _click;
 		int _measuredWidth, _measuredHeight;
 		int _left, _top, _right, _bottom;
@@ -56,10 +54,6 @@ namespace Android.Views
 		{
 			if (attrs != null)
 				ApplyViewAttributes(attrs);
-		}
-
-		protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		#region Attributes
@@ -147,21 +141,6 @@ namespace Android.Views
 
 		public Java.Lang.Object Tag { get; set; }
 
-		public void SetTag(int key, Java.Lang.Object tag)
-		{
-			if (_keyedTags == null)
-				_keyedTags = new Dictionary<int, Java.Lang.Object>();
-			_keyedTags[key] = tag;
-		}
-
-		public Java.Lang.Object GetTag(int key)
-		{
-			Java.Lang.Object tag = null;
-			if (_keyedTags != null)
-				_keyedTags.TryGetValue(key, out tag);
-			return tag;
-		}
-
 		public Drawable Background { get; set; }
 
 		public virtual void SetBackgroundColor(Color color)
@@ -169,24 +148,10 @@ namespace Android.Views
 			Background = new ColorDrawable(color);
 		}
 
-		public virtual void SetBackgroundResource(int resid)
-		{
-			Background = resid == 0 ? null : Resources.GetDrawable(resid);
-		}
-
 		public int PaddingLeft { get; private set; }
 		public int PaddingTop { get; private set; }
 		public int PaddingRight { get; private set; }
 		public int PaddingBottom { get; private set; }
-
-		public virtual void SetPadding(int left, int top, int right, int bottom)
-		{
-			PaddingLeft = left;
-			PaddingTop = top;
-			PaddingRight = right;
-			PaddingBottom = bottom;
-			RequestLayout();
-		}
 
 		#region Tree
 
@@ -215,15 +180,6 @@ namespace Android.Views
 		public bool IsAttachedToWindow
 		{
 			get { return AttachedWindow != null; }
-		}
-
-		public IBinder WindowToken
-		{
-			get
-			{
-				var window = AttachedWindow;
-				return window == null ? null : window.Token;
-			}
 		}
 
 		// Visible, and so are all its ancestors up to an attached window.
@@ -390,10 +346,6 @@ namespace Android.Views
 		}
 
 		public void Invalidate()
-		{
-		}
-
-		public void PostInvalidate()
 		{
 		}
 

@@ -24,10 +24,6 @@ namespace Android.Views
 		{
 		}
 
-		protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		#region Children
 
 		public int ChildCount
@@ -54,14 +50,6 @@ namespace Android.Views
 		{
 			var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams();
 			AddView(child, index, lp);
-		}
-
-		public void AddView(View child, int width, int height)
-		{
-			var lp = GenerateDefaultLayoutParams();
-			lp.Width = width;
-			lp.Height = height;
-			AddView(child, -1, lp);
 		}
 
 		public void AddView(View child, LayoutParams @params)
@@ -186,7 +174,6 @@ namespace Android.Views
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int FillParent = -1;
 			public const int WrapContent = -2;
 
 			public LayoutParams(int width, int height)

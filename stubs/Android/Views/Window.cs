@@ -1,6 +1,5 @@
-// Part of the plain stand-in for the Android host (Mono.Android): Android.Views.Window with its decor view tree, the window manager/display and input method manager.
+// Part of the plain stand-in for the Android host (Mono.Android): Android.Views.Window with its decor view tree and the window manager/display.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Android.Util;
@@ -12,7 +11,6 @@ namespace Android.Views
 	{
 		readonly Context _context;
 		readonly bool _isDialog;
-		readonly HashSet<WindowFeatures> _features = new HashSet<WindowFeatures>();
 		DecorView _decor;
 		FrameLayout _content;
 		bool _attached;
@@ -23,11 +21,6 @@ namespace Android.Views
 		{
 			_context = context;
 			_isDialog = isDialog;
-			Token = new WindowToken();
-		}
-
-		sealed class WindowToken : Java.Lang.Object, IBinder
-		{
 		}
 
 		public Context Context
@@ -53,8 +46,6 @@ namespace Android.Views
 			}
 		}
 
-		internal IBinder Token { get; private set; }
-
 		public SoftInput SoftInputMode { get; private set; }
 
 		void EnsureDecor()
@@ -74,13 +65,7 @@ namespace Android.Views
 
 		public bool RequestFeature(WindowFeatures featureId)
 		{
-			_features.Add(featureId);
 			return true;
-		}
-
-		public bool HasFeature(WindowFeatures feature)
-		{
-			return _features.Contains(feature);
 		}
 
 		public void SetSoftInputMode(SoftInput mode)
@@ -224,31 +209,6 @@ namespace Android.Views
 		public int Height
 		{
 			get { return Android.App.ActivityThread.Metrics.HeightPixels; }
-		}
-	}
-}
-
-namespace Android.Views.InputMethods
-{
-	[Flags]
-	public enum HideSoftInputFlags
-	{
-		None = 0,
-		ImplicitOnly = 1,
-		NotAlways = 2
-	}
-
-	public sealed class InputMethodManager : Java.Lang.Object
-	{
-		internal static readonly InputMethodManager Instance = new InputMethodManager();
-
-		InputMethodManager()
-		{
-		}
-
-		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags)
-		{
-			return windowToken != null;
 		}
 	}
 }

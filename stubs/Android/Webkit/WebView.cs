@@ -1,5 +1,4 @@
 // Part of the plain stand-in for the Android host (Mono.Android): Android.Webkit.WebView (keeps what it was asked to load) and WebViewClient.
-using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -12,12 +11,9 @@ namespace Android.Webkit
 	{
 		WebViewClient _client;
 
-		public WebView(Context context) : base(context) { }
 		public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public WebView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-		protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-		// Host: what was loaded (LoadData/LoadDataWithBaseURL keep Data; LoadUrl keeps Url).
+		// Host: what was loaded (LoadData/LoadDataWithBaseURL keep Data and Url).
 		public string Data { get; private set; }
 		public string MimeType { get; private set; }
 		public string Encoding { get; private set; }
@@ -54,13 +50,6 @@ namespace Android.Webkit
 			Loaded();
 		}
 
-		public virtual void LoadUrl(string url)
-		{
-			Data = null;
-			Url = url;
-			Loaded();
-		}
-
 		void Loaded()
 		{
 			var url = Url;
@@ -70,24 +59,11 @@ namespace Android.Webkit
 						_client.OnPageFinished(this, url);
 				});
 		}
-
-		// Host: a tap on a link in the page. The client may take it (ShouldOverrideUrlLoading); otherwise it loads.
-		public bool OpenLink(string url)
-		{
-			if (_client != null && _client.ShouldOverrideUrlLoading(this, url))
-				return true;
-			LoadUrl(url);
-			return false;
-		}
 	}
 
 	public class WebViewClient : Java.Lang.Object
 	{
 		public WebViewClient()
-		{
-		}
-
-		protected WebViewClient(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -26,12 +26,7 @@ namespace Android.Widget
 
 	public abstract class AdapterView : ViewGroup
 	{
-		protected AdapterView(Context context) : base(context) { }
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public const int InvalidPosition = -1;
 
 		internal abstract IAdapter RawAdapter { get; }
 
@@ -51,26 +46,7 @@ namespace Android.Widget
 			public long Id { get; private set; }
 		}
 
-		public class ItemLongClickEventArgs : EventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
-			{
-				Handled = handled;
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
-			}
-
-			public bool Handled { get; set; }
-			public AdapterView Parent { get; private set; }
-			public View View { get; private set; }
-			public int Position { get; private set; }
-			public long Id { get; private set; }
-		}
-
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 
 		public int Count
 		{
@@ -88,16 +64,6 @@ namespace Android.Widget
 			get { return Count - 1; }
 		}
 
-		public Java.Lang.Object GetItemAtPosition(int position)
-		{
-			return RawAdapter == null || position < 0 ? null : RawAdapter.GetItem(position);
-		}
-
-		public long GetItemIdAtPosition(int position)
-		{
-			return RawAdapter == null || position < 0 ? InvalidPosition : RawAdapter.GetItemId(position);
-		}
-
 		public virtual bool PerformItemClick(View view, int position, long id)
 		{
 			var handler = ItemClick;
@@ -105,16 +71,6 @@ namespace Android.Widget
 				return false;
 			handler(this, new ItemClickEventArgs(this, view, position, id));
 			return true;
-		}
-
-		public bool PerformItemLongClick(View view, int position, long id)
-		{
-			var handler = ItemLongClick;
-			if (handler == null)
-				return false;
-			var args = new ItemLongClickEventArgs(true, this, view, position, id);
-			handler(this, args);
-			return args.Handled;
 		}
 
 		public override void AddView(View child, int index, LayoutParams @params)
@@ -135,10 +91,7 @@ namespace Android.Widget
 
 	public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
 	{
-		protected AdapterView(Context context) : base(context) { }
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected AdapterView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public abstract T Adapter { get; set; }
 
@@ -156,8 +109,6 @@ namespace Android.Widget
 		readonly List<int> _childViewTypes = new List<int>();
 		bool _dataChanged;
 
-		protected AbsListView(Context context) : this(context, null, 0) { }
-		protected AbsListView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		protected AbsListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
 			_observer = new Observer(this);
@@ -167,11 +118,6 @@ namespace Android.Widget
 			else if (choiceMode == "multipleChoice")
 				ChoiceMode = ChoiceMode.Multiple;
 		}
-		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			_observer = new Observer(this);
-		}
-
 		sealed class Observer : DataSetObserver
 		{
 			readonly AbsListView _owner;
@@ -182,11 +128,6 @@ namespace Android.Widget
 			}
 
 			public override void OnChanged()
-			{
-				_owner.OnDataChanged();
-			}
-
-			public override void OnInvalidated()
 			{
 				_owner.OnDataChanged();
 			}
@@ -227,14 +168,6 @@ namespace Android.Widget
 
 		public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
 
-		// Host: the list was scrolled and came to rest (raises ScrollStateChanged Idle).
-		public void NotifyScrollIdle()
-		{
-			var handler = ScrollStateChanged;
-			if (handler != null)
-				handler(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
-		}
-
 		public virtual ChoiceMode ChoiceMode { get; set; }
 
 		public virtual void SetItemChecked(int position, bool value)
@@ -253,24 +186,6 @@ namespace Android.Widget
 		public bool IsItemChecked(int position)
 		{
 			return _checked.Contains(position);
-		}
-
-		public int CheckedItemPosition
-		{
-			get
-			{
-				if (ChoiceMode != ChoiceMode.Single || _checked.Count != 1)
-					return InvalidPosition;
-				foreach (var position in _checked)
-					return position;
-				return InvalidPosition;
-			}
-		}
-
-		public void ClearChoices()
-		{
-			_checked.Clear();
-			UpdateActivated();
 		}
 
 		public override bool PerformItemClick(View view, int position, long id)
@@ -326,7 +241,6 @@ namespace Android.Widget
 	[Register("android/widget/ListView")]
 	public class ListView : AbsListView
 	{
-		public ListView(Context context) : base(context) { }
 		public ListView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		public ListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
@@ -334,7 +248,6 @@ namespace Android.Widget
 			if (divider != null)
 				DividerHeight = (int)(AppResources.ResolveDimension(divider) + 0.5f);
 		}
-		protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public int DividerHeight { get; set; } = 1;
 	}
@@ -342,7 +255,6 @@ namespace Android.Widget
 	[Register("android/widget/GridView")]
 	public class GridView : AbsListView
 	{
-		public GridView(Context context) : base(context) { }
 		public GridView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		public GridView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
@@ -352,9 +264,6 @@ namespace Android.Widget
 			else if (columns != null)
 				NumColumns = AppResources.ResolveInt(columns, null);
 		}
-		protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public const int AutoFit = -1;
 
 		public int NumColumns { get; set; } = 1;
 	}

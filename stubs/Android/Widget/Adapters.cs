@@ -1,8 +1,6 @@
 // Part of the plain stand-in for the Android host (Mono.Android): Android.Widget adapters (IAdapter, IListAdapter, BaseAdapter, BaseAdapter<T>) and Android.Database.DataSetObserver.
-using System;
 using System.Collections.Generic;
 using Android.Database;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.Database
@@ -10,10 +8,6 @@ namespace Android.Database
 	public abstract class DataSetObserver : Java.Lang.Object
 	{
 		public virtual void OnChanged()
-		{
-		}
-
-		public virtual void OnInvalidated()
 		{
 		}
 	}
@@ -51,10 +45,6 @@ namespace Android.Widget
 		readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
 
 		protected BaseAdapter()
-		{
-		}
-
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -107,12 +97,6 @@ namespace Android.Widget
 				observer.OnChanged();
 		}
 
-		public virtual void NotifyDataSetInvalidated()
-		{
-			foreach (var observer in _observers.ToArray())
-				observer.OnInvalidated();
-		}
-
 		public virtual void RegisterDataSetObserver(DataSetObserver observer)
 		{
 			if (!_observers.Contains(observer))
@@ -128,10 +112,6 @@ namespace Android.Widget
 	public abstract class BaseAdapter<T> : BaseAdapter
 	{
 		protected BaseAdapter()
-		{
-		}
-
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the Android host (Mono.Android): Android.Widget layouts (FrameLayout, LinearLayout, RelativeLayout, ScrollView) and their layout params.
+// Part of the plain stand-in for the Android host (Mono.Android): Android.Widget layouts (FrameLayout, LinearLayout, RelativeLayout) and their layout params.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -47,7 +47,6 @@ namespace Android.Widget
 		public FrameLayout(Context context) : base(context) { }
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public FrameLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
 		{
@@ -72,7 +71,6 @@ namespace Android.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
 			{
@@ -86,14 +84,12 @@ namespace Android.Widget
 	[Register("android/widget/LinearLayout")]
 	public class LinearLayout : ViewGroup
 	{
-		public LinearLayout(Context context) : base(context) { }
 		public LinearLayout(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
 		public LinearLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
 			if (attrs != null && AndroidAttr(attrs, "orientation") == "vertical")
 				Orientation = Orientation.Vertical;
 		}
-		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public Orientation Orientation { get; set; }
 
@@ -122,7 +118,6 @@ namespace Android.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
 			{
@@ -166,10 +161,7 @@ namespace Android.Widget
 	[Register("android/widget/RelativeLayout")]
 	public class RelativeLayout : ViewGroup
 	{
-		public RelativeLayout(Context context) : base(context) { }
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public RelativeLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-		protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public const int True = -1;
 
@@ -236,25 +228,7 @@ namespace Android.Widget
 			{
 				_rules[(int)verb] = anchor;
 			}
-
-			public void RemoveRule(LayoutRules verb)
-			{
-				_rules[(int)verb] = 0;
-			}
-
-			public int[] GetRules()
-			{
-				return (int[])_rules.Clone();
-			}
 		}
-	}
-
-	[Register("android/widget/ScrollView")]
-	public class ScrollView : FrameLayout
-	{
-		public ScrollView(Context context) : base(context) { }
-		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public ScrollView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 	}
 
 }

@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the Android host (Mono.Android): Android.Widget text views (TextView, EditText, Button, CompoundButton, Switch, CheckBox, ToggleButton).
+// Part of the plain stand-in for the Android host (Mono.Android): Android.Widget text views (TextView, EditText, Button, CompoundButton, Switch).
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -47,10 +47,6 @@ namespace Android.Widget
 			} catch (Android.Content.Res.Resources.NotFoundException ex) {
 				throw AttributeError(attrs, ex.Message);
 			}
-		}
-
-		protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		static InputTypes ParseInputType(string value)
@@ -107,24 +103,9 @@ namespace Android.Widget
 
 		public string Hint { get; set; }
 
-		public void SetHint(int resid)
-		{
-			Hint = Resources.GetString(resid);
-		}
-
 		public Color TextColor { get; private set; } = Color.Black;
 
-		public virtual void SetTextColor(Color color)
-		{
-			TextColor = color;
-		}
-
 		public float TextSize { get; set; } = 14;
-
-		public void SetTextSize(ComplexUnitType unit, float size)
-		{
-			TextSize = TypedValue.ApplyDimension(unit, size, AppResources.DisplayMetrics);
-		}
 
 		public GravityFlags Gravity { get; set; }
 
@@ -145,11 +126,6 @@ namespace Android.Widget
 	[Register("android/widget/EditText")]
 	public class EditText : TextView
 	{
-		public EditText(Context context) : base(context)
-		{
-			InputType = InputTypes.ClassText;
-		}
-
 		public EditText(Context context, IAttributeSet attrs) : this(context, attrs, 0)
 		{
 		}
@@ -158,14 +134,6 @@ namespace Android.Widget
 		{
 			if (InputType == InputTypes.Null)
 				InputType = InputTypes.ClassText;
-		}
-
-		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		public void SetSelection(int index)
-		{
 		}
 	}
 
@@ -185,10 +153,6 @@ namespace Android.Widget
 		{
 			if (attrs == null || AndroidAttr(attrs, "clickable") == null)
 				Clickable = true;
-		}
-
-		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 	}
 
@@ -253,30 +217,10 @@ namespace Android.Widget
 	[Register("android/widget/Switch")]
 	public class Switch : CompoundButton
 	{
-		public Switch(Context context) : base(context) { }
 		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public Switch(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
 		public string TextOn { get; set; } = "ON";
 		public string TextOff { get; set; } = "OFF";
 	}
 
-	[Register("android/widget/CheckBox")]
-	public class CheckBox : CompoundButton
-	{
-		public CheckBox(Context context) : base(context) { }
-		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public CheckBox(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-	}
-
-	[Register("android/widget/ToggleButton")]
-	public class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context) { }
-		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public ToggleButton(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-
-		public string TextOn { get; set; } = "ON";
-		public string TextOff { get; set; } = "OFF";
-	}
 }

@@ -233,10 +233,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.ResourceHelpers
 		int[] ListViewStylableGroupId { get; }
 
 		int ListItemTemplateId { get; }
-
-		int[] ImageViewStylableGroupId { get; }
-
-		int SourceBindId { get; }
 	}
 
 	/// <summary>MvvmCross's own attribute ids, read from the app's generated Resource class.</summary>
@@ -248,17 +244,11 @@ namespace Cirrious.MvvmCross.Binding.Droid.ResourceHelpers
 			var styleable = resource.GetNestedType ("Styleable");
 			ListViewStylableGroupId = (int[])styleable.GetField ("MvxListView").GetValue (null);
 			ListItemTemplateId = (int)styleable.GetField ("MvxListView_MvxItemTemplate").GetValue (null);
-			ImageViewStylableGroupId = (int[])styleable.GetField ("MvxImageView").GetValue (null);
-			SourceBindId = (int)styleable.GetField ("MvxImageView_MvxSource").GetValue (null);
 		}
 
 		public int[] ListViewStylableGroupId { get; private set; }
 
 		public int ListItemTemplateId { get; private set; }
-
-		public int[] ImageViewStylableGroupId { get; private set; }
-
-		public int SourceBindId { get; private set; }
 	}
 
 	public static class MvxAttributeHelpers

@@ -90,11 +90,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			return _itemsSource == null ? null : _itemsSource.Cast<object> ().ElementAtOrDefault (position);
 		}
 
-		public int GetPosition (object item)
-		{
-			return _itemsSource == null ? -1 : _itemsSource.Cast<object> ().ToList ().IndexOf (item);
-		}
-
 		public override Java.Lang.Object GetItem (int position)
 		{
 			return new MvxJavaContainer (GetRawItem (position));

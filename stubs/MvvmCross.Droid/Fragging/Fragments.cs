@@ -77,6 +77,14 @@ namespace Cirrious.MvvmCross.Droid.Fragging.Fragments
 			return ((IMvxAndroidBindingContext)BindingContext).BindingInflate (resourceId, viewGroup, attachToRoot);
 		}
 
+		/// <summary>Takes the view model the presenter loaded for this dialog.</summary>
+		public override void OnCreate (Bundle savedInstanceState)
+		{
+			base.OnCreate (savedInstanceState);
+			if (ViewModel == null)
+				ViewModel = Mvx.Resolve<IMvxMultipleViewModelCache> ().GetAndClear (Mvx.Resolve<IMvxViewsContainer> ().GetViewModelType (GetType ()));
+		}
+
 		public override void OnDestroy ()
 		{
 			BindingContext.ClearAllBindings ();

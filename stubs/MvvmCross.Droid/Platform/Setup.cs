@@ -21,8 +21,6 @@ namespace Cirrious.CrossCore.Droid
 {
 	public interface IMvxAndroidGlobals
 	{
-		string ExecutableNamespace { get; }
-
 		Assembly ExecutableAssembly { get; }
 
 		Context ApplicationContext { get; }
@@ -42,10 +40,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 
 		public Context ApplicationContext {
 			get { return _applicationContext; }
-		}
-
-		public virtual string ExecutableNamespace {
-			get { return GetType ().Namespace; }
 		}
 
 		public virtual Assembly ExecutableAssembly {

@@ -21,8 +21,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 
 		void OnStart (Activity activity);
 
-		void OnRestart (Activity activity);
-
 		void OnResume (Activity activity);
 
 		void OnPause (Activity activity);
@@ -30,8 +28,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 		void OnStop (Activity activity);
 
 		void OnDestroy (Activity activity);
-
-		void OnViewNewIntent (Activity activity);
 	}
 
 	public interface IMvxAndroidCurrentTopActivity
@@ -53,10 +49,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 		{
 		}
 
-		public virtual void OnRestart (Activity activity)
-		{
-		}
-
 		public virtual void OnResume (Activity activity)
 		{
 			Activity = activity;
@@ -74,10 +66,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 		{
 			if (Activity == activity)
 				Activity = null;
-		}
-
-		public virtual void OnViewNewIntent (Activity activity)
-		{
 		}
 	}
 
@@ -161,22 +149,10 @@ namespace Cirrious.MvvmCross.Droid.Views
 			}
 		}
 
-		protected override void OnNewIntent (Intent intent)
-		{
-			base.OnNewIntent (intent);
-			Listener (l => l.OnViewNewIntent (this));
-		}
-
 		protected override void OnStart ()
 		{
 			base.OnStart ();
 			Listener (l => l.OnStart (this));
-		}
-
-		protected override void OnRestart ()
-		{
-			base.OnRestart ();
-			Listener (l => l.OnRestart (this));
 		}
 
 		protected override void OnResume ()

@@ -54,10 +54,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 			}
 		}
 
-		public IEnumerable<object> BoundTargets {
-			get { return _bindings.Select (b => b.Key); }
-		}
-
 		public void RegisterBinding (object target, IMvxUpdateableBinding binding)
 		{
 			_bindings.Add (new KeyValuePair<object, IMvxUpdateableBinding> (target, binding));
@@ -170,30 +166,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 		public MvxFluentBindingDescription<TTarget, TSource> To (Expression<Func<TSource, object>> sourceProperty)
 		{
 			return To (MvxPropertyNameExtensions.GetPropertyName (sourceProperty));
-		}
-
-		public MvxFluentBindingDescription<TTarget, TSource> WithConversion (string converterName, object converterParameter = null)
-		{
-			return WithConversion (Mvx.Resolve<IMvxValueConverterLookup> ().Find (converterName), converterParameter);
-		}
-
-		public MvxFluentBindingDescription<TTarget, TSource> WithConversion (IMvxValueConverter converter, object converterParameter = null)
-		{
-			Description.Converter = converter;
-			Description.ConverterParameter = converterParameter;
-			return this;
-		}
-
-		public MvxFluentBindingDescription<TTarget, TSource> TwoWay ()
-		{
-			Description.Mode = MvxBindingMode.TwoWay;
-			return this;
-		}
-
-		public MvxFluentBindingDescription<TTarget, TSource> OneWay ()
-		{
-			Description.Mode = MvxBindingMode.OneWay;
-			return this;
 		}
 
 		/// <summary>Runs the action each time the source changes (not for the value it has when the set is applied), through the "Object" binding of an Action&lt;object&gt;.</summary>

@@ -38,8 +38,6 @@ namespace Cirrious.CrossCore.Platform
 		T DeserializeObject<T> (string inputText);
 
 		string SerializeObject (object toSerialise);
-
-		object DeserializeObject (Type type, string inputText);
 	}
 
 	public interface IMvxJsonConverter : IMvxTextSerializer
@@ -67,14 +65,6 @@ namespace Cirrious.CrossCore.UI
 
 		public int A { get; private set; }
 
-		public int ARGB {
-			get { return (A << 24) | (R << 16) | (G << 8) | B; }
-		}
-
-		public override string ToString ()
-		{
-			return string.Format ("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
-		}
 	}
 
 	public static class MvxColors

@@ -82,16 +82,6 @@ namespace Cirrious.CrossCore
 			Register (typeof(TInterface), () => instance);
 		}
 
-		public static void RegisterType<TInterface, TType> () where TInterface : class where TType : class, TInterface
-		{
-			Register (typeof(TInterface), () => IocConstruct (typeof(TType)));
-		}
-
-		public static T IocConstruct<T> () where T : class
-		{
-			return (T)IocConstruct (typeof(T));
-		}
-
 		/// <summary>Constructs a type through its public constructor with the most parameters, resolving each parameter from the container.</summary>
 		public static object IocConstruct (Type type)
 		{
@@ -131,40 +121,28 @@ namespace Cirrious.CrossCore
 
 		#region Trace
 
-		public static event Action<MvxTraceLevel, string> TraceWritten;
-
 		public static void Trace (string format, params object[] args)
 		{
-			Write (MvxTraceLevel.Diagnostic, format, args);
+			Write ("Diagnostic", format, args);
 		}
 
 		public static void Warning (string format, params object[] args)
 		{
-			Write (MvxTraceLevel.Warning, format, args);
+			Write ("Warning", format, args);
 		}
 
 		public static void Error (string format, params object[] args)
 		{
-			Write (MvxTraceLevel.Error, format, args);
+			Write ("Error", format, args);
 		}
 
-		static void Write (MvxTraceLevel level, string format, object[] args)
+		static void Write (string level, string format, object[] args)
 		{
 			var message = args == null || args.Length == 0 ? format : string.Format (format, args);
-			var handler = TraceWritten;
-			if (handler != null)
-				handler (level, message);
 			System.Diagnostics.Trace.WriteLine (level + ": " + message);
 		}
 
 		#endregion
-	}
-
-	public enum MvxTraceLevel
-	{
-		Diagnostic,
-		Warning,
-		Error
 	}
 
 	public class MvxException : Exception

@@ -14,8 +14,6 @@ namespace Cirrious.MvvmCross.Plugins.File
 
 		void WriteFile (string path, Action<Stream> writeMethod);
 
-		bool Exists (string path);
-
 		void EnsureFolderExists (string folderPath);
 
 		void DeleteFile (string path);
@@ -59,11 +57,6 @@ namespace Cirrious.MvvmCross.Plugins.File
 			Directory.CreateDirectory (Path.GetDirectoryName (fullPath));
 			using (var stream = new FileStream (fullPath, FileMode.Create, FileAccess.Write))
 				writeMethod (stream);
-		}
-
-		public bool Exists (string path)
-		{
-			return System.IO.File.Exists (NativePath (path));
 		}
 
 		public void EnsureFolderExists (string folderPath)

@@ -18,11 +18,6 @@ namespace Cirrious.MvvmCross.Plugins.Json
 		{
 			return JsonConvert.SerializeObject (toSerialise);
 		}
-
-		public object DeserializeObject (Type type, string inputText)
-		{
-			return JsonConvert.DeserializeObject (inputText, type);
-		}
 	}
 
 	public class PluginLoader : IMvxPluginLoader
@@ -31,9 +26,7 @@ namespace Cirrious.MvvmCross.Plugins.Json
 
 		public void EnsureLoaded ()
 		{
-			var converter = new MvxJsonConverter ();
-			Mvx.RegisterSingleton<IMvxJsonConverter> (converter);
-			Mvx.RegisterSingleton<IMvxTextSerializer> (converter);
+			Mvx.RegisterSingleton<IMvxJsonConverter> (new MvxJsonConverter ());
 		}
 	}
 }

@@ -18,12 +18,6 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 		public object Sender { get; private set; }
 	}
 
-	public enum MvxReference
-	{
-		Weak,
-		Strong
-	}
-
 	public sealed class MvxSubscriptionToken : IDisposable
 	{
 		readonly Action<MvxSubscriptionToken> _dispose;
@@ -44,36 +38,24 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 
 	public interface IMvxMessenger
 	{
-		MvxSubscriptionToken Subscribe<TMessage> (Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
-
-		MvxSubscriptionToken SubscribeOnMainThread<TMessage> (Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
+		MvxSubscriptionToken Subscribe<TMessage> (Action<TMessage> deliveryAction) where TMessage : MvxMessage;
 
 		void Unsubscribe<TMessage> (MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
 
 		void Publish<TMessage> (TMessage message) where TMessage : MvxMessage;
 	}
 
-	/// <summary>Delivers each published message to the subscribers of its type (and base types), on the publishing thread or on the main thread.</summary>
+	/// <summary>Delivers each published message to the subscribers of its type (and base types), on the publishing thread.</summary>
 	public class MvxMessengerHub : IMvxMessenger
 	{
 		readonly object _lock = new object ();
 		readonly Dictionary<MvxSubscriptionToken, Action<MvxMessage>> _subscriptions = new Dictionary<MvxSubscriptionToken, Action<MvxMessage>> ();
 
-		public MvxSubscriptionToken Subscribe<TMessage> (Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
-		{
-			return Add<TMessage> (message => deliveryAction ((TMessage)message));
-		}
-
-		public MvxSubscriptionToken SubscribeOnMainThread<TMessage> (Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
-		{
-			return Add<TMessage> (message => Mvx.Resolve<IMvxMainThreadDispatcher> ().RequestMainThreadAction (() => deliveryAction ((TMessage)message)));
-		}
-
-		MvxSubscriptionToken Add<TMessage> (Action<MvxMessage> delivery) where TMessage : MvxMessage
+		public MvxSubscriptionToken Subscribe<TMessage> (Action<TMessage> deliveryAction) where TMessage : MvxMessage
 		{
 			var token = new MvxSubscriptionToken (typeof(TMessage), Remove);
 			lock (_lock) {
-				_subscriptions.Add (token, delivery);
+				_subscriptions.Add (token, message => deliveryAction ((TMessage)message));
 			}
 			return token;
 		}

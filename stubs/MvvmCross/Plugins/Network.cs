@@ -24,8 +24,6 @@ namespace Cirrious.MvvmCross.Plugins.Network.Rest
 			Uri = uri;
 			Verb = verb;
 			Accept = accept;
-			Tag = tag;
-			Headers = new Dictionary<string, string> ();
 		}
 
 		public Uri Uri { get; set; }
@@ -33,10 +31,6 @@ namespace Cirrious.MvvmCross.Plugins.Network.Rest
 		public string Verb { get; set; }
 
 		public string Accept { get; set; }
-
-		public string Tag { get; set; }
-
-		public IDictionary<string, string> Headers { get; set; }
 
 		public ICredentials Credentials { get; set; }
 
@@ -78,36 +72,19 @@ namespace Cirrious.MvvmCross.Plugins.Network.Rest
 		}
 	}
 
-	public class MvxRestResponse
-	{
-		public string Tag { get; set; }
-
-		public HttpStatusCode StatusCode { get; set; }
-	}
-
-	public class MvxStreamRestResponse : MvxRestResponse
+	public class MvxStreamRestResponse
 	{
 		public Stream Stream { get; set; }
 	}
 
 	public interface IMvxRestClient
 	{
-		void MakeRequest (MvxRestRequest restRequest, Action<MvxRestResponse> successAction, Action<Exception> errorAction);
-
 		void MakeRequest (MvxRestRequest restRequest, Action<MvxStreamRestResponse> successAction, Action<Exception> errorAction);
 	}
 
 	/// <summary>Runs each request with HttpWebRequest on a worker thread; a non-success status arrives as the WebException that carries the HttpWebResponse.</summary>
 	public class MvxRestClient : IMvxRestClient
 	{
-		public void MakeRequest (MvxRestRequest restRequest, Action<MvxRestResponse> successAction, Action<Exception> errorAction)
-		{
-			MakeRequest (restRequest, (MvxStreamRestResponse response) => {
-				response.Stream.Dispose ();
-				successAction (new MvxRestResponse { Tag = response.Tag, StatusCode = response.StatusCode });
-			}, errorAction);
-		}
-
 		public void MakeRequest (MvxRestRequest restRequest, Action<MvxStreamRestResponse> successAction, Action<Exception> errorAction)
 		{
 			Task.Run (async () => {
@@ -119,11 +96,7 @@ namespace Cirrious.MvvmCross.Plugins.Network.Rest
 					return;
 				}
 				using (response) {
-					successAction (new MvxStreamRestResponse {
-						Tag = restRequest.Tag,
-						StatusCode = response.StatusCode,
-						Stream = response.GetResponseStream ()
-					});
+					successAction (new MvxStreamRestResponse { Stream = response.GetResponseStream () });
 				}
 			});
 		}
@@ -134,8 +107,6 @@ namespace Cirrious.MvvmCross.Plugins.Network.Rest
 			request.Method = restRequest.Verb;
 			request.Accept = restRequest.Accept;
 			request.Credentials = restRequest.Credentials;
-			foreach (var header in restRequest.Headers)
-				request.Headers [header.Key] = header.Value;
 			var stringRequest = restRequest as MvxStringRestRequest;
 			if (stringRequest != null && stringRequest.Body != null)
 				request.ContentType = stringRequest.ContentType;

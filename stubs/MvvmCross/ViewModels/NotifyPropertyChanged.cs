@@ -54,94 +54,80 @@ namespace Cirrious.MvvmCross.ViewModels
 
 	public interface IMvxCommand : ICommand
 	{
-		void RaiseCanExecuteChanged ();
-
 		void Execute ();
 
 		bool CanExecute ();
 	}
 
+	/// <summary>A command that can always execute (no caller gives it a condition).</summary>
 	public class MvxCommand : IMvxCommand
 	{
 		readonly Action _execute;
-		readonly Func<bool> _canExecute;
 
-		public MvxCommand (Action execute, Func<bool> canExecute = null)
+		public MvxCommand (Action execute)
 		{
 			_execute = execute;
-			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		public event EventHandler CanExecuteChanged {
+			add { }
+			remove { }
+		}
 
 		public bool CanExecute (object parameter)
 		{
-			return _canExecute == null || _canExecute ();
+			return true;
 		}
 
 		public bool CanExecute ()
 		{
-			return CanExecute (null);
+			return true;
 		}
 
 		public void Execute (object parameter)
 		{
-			if (CanExecute (parameter))
-				_execute ();
+			_execute ();
 		}
 
 		public void Execute ()
 		{
-			Execute (null);
-		}
-
-		public void RaiseCanExecuteChanged ()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler (this, EventArgs.Empty);
+			_execute ();
 		}
 	}
 
+	/// <summary>A command with a parameter, converted to T where it comes as another type.</summary>
 	public class MvxCommand<T> : IMvxCommand
 	{
 		readonly Action<T> _execute;
-		readonly Func<T, bool> _canExecute;
 
-		public MvxCommand (Action<T> execute, Func<T, bool> canExecute = null)
+		public MvxCommand (Action<T> execute)
 		{
 			_execute = execute;
-			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		public event EventHandler CanExecuteChanged {
+			add { }
+			remove { }
+		}
 
 		public bool CanExecute (object parameter)
 		{
-			return _canExecute == null || _canExecute (ToParameter (parameter));
+			return true;
 		}
 
 		public bool CanExecute ()
 		{
-			return CanExecute (null);
+			return true;
 		}
 
 		public void Execute (object parameter)
 		{
-			if (CanExecute (parameter))
-				_execute (ToParameter (parameter));
+			_execute (ToParameter (parameter));
 		}
 
 		public void Execute ()
 		{
 			Execute (null);
-		}
-
-		public void RaiseCanExecuteChanged ()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler (this, EventArgs.Empty);
 		}
 
 		static T ToParameter (object parameter)

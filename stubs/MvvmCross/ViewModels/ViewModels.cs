@@ -211,11 +211,6 @@ namespace Cirrious.MvvmCross.ViewModels
 		public virtual void Initialize ()
 		{
 		}
-
-		protected void RegisterAppStart<TViewModel> () where TViewModel : IMvxViewModel
-		{
-			Mvx.RegisterSingleton<IMvxAppStart> (new MvxAppStart<TViewModel> ());
-		}
 	}
 
 	public interface IMvxAppStart

@@ -77,9 +77,8 @@ namespace MelleRio.UI.Droid
 
 		public MvxDialogFragment CreateDialogFragment(MvxViewModelRequest request)
 		{
-			var fragment = (MvxDialogFragment)Activator.CreateInstance(Mvx.Resolve<IMvxViewsContainer>().GetViewType(request.ViewModelType));
-			fragment.ViewModel = LoadViewModel(request);
-			return fragment;
+			LoadViewModel(request);
+			return (MvxDialogFragment)Activator.CreateInstance(Mvx.Resolve<IMvxViewsContainer>().GetViewType(request.ViewModelType));
 		}
 
 		public void CreateActivity(MvxViewModelRequest request, ActivityFlags flags = default(ActivityFlags))
@@ -93,9 +92,14 @@ namespace MelleRio.UI.Droid
 			Show(intent);
 		}
 
+		/// <summary>
+		/// Loads the view model before its view exists; the view takes it from the view model cache.
+		/// </summary>
 		public IMvxViewModel LoadViewModel(MvxViewModelRequest request)
 		{
-			return Mvx.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null);
+			var viewModel = Mvx.Resolve<IMvxViewModelLoader>().LoadViewModel(request, null);
+			Mvx.Resolve<IMvxMultipleViewModelCache>().Cache(viewModel);
+			return viewModel;
 		}
 
 		/// <summary>

@@ -38,7 +38,6 @@ namespace Android.Content.Res
 			public string Type;
 			public string Name;
 			public string Raw;
-			public List<string> Items;
 			public string File;
 		}
 
@@ -53,8 +52,6 @@ namespace Android.Content.Res
 			_resourceClass = resourceClass;
 			_resourcesDir = appFolder == null ? null : Path.Combine(appFolder, "Resources");
 		}
-
-		internal Type ResourceClass { get { return _resourceClass; } }
 
 		#region Resource class (ids)
 
@@ -266,9 +263,6 @@ namespace Android.Content.Res
 				case "bool": type = "bool"; break;
 				case "dimen": type = "dimen"; break;
 				case "integer": type = "integer"; break;
-				case "string-array":
-				case "integer-array":
-				case "array": type = "array"; break;
 				case "item": type = (string)element.Attribute("type"); break;
 				case "attr": ReadAttr(element, attrValues); continue;
 				case "declare-styleable":
@@ -279,11 +273,7 @@ namespace Android.Content.Res
 				}
 				if (type == null)
 					continue;
-				var entry = new ValueEntry { Type = type, Name = name.Replace('.', '_'), File = file };
-				if (type == "array")
-					entry.Items = element.Elements("item").Select(i => InnerText(i)).ToList();
-				else
-					entry.Raw = InnerText(element);
+				var entry = new ValueEntry { Type = type, Name = name.Replace('.', '_'), File = file, Raw = InnerText(element) };
 				folder.Entries[type + "/" + entry.Name] = entry;
 			}
 		}

@@ -101,11 +101,6 @@ namespace Android.Content.Res
 			return GetString(id);
 		}
 
-		public string[] GetStringArray(int id)
-		{
-			return Entry(id, "array").Items.Select(i => ResolveString(i)).ToArray();
-		}
-
 		public Color GetColor(int id)
 		{
 			return ResolveColor(Entry(id, "color").Raw);
@@ -135,21 +130,6 @@ namespace Android.Content.Res
 			return size;
 		}
 
-		public int GetDimensionPixelOffset(int id)
-		{
-			return (int)GetDimension(id);
-		}
-
-		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
-		{
-			string type, name;
-			if (!_table.TryGetName(id, out type, out name))
-				throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
-			if (type == "color")
-				return new Android.Graphics.Drawables.ColorDrawable(GetColor(id));
-			return new Android.Graphics.Drawables.Drawable { ResourceId = id };
-		}
-
 		public int GetIdentifier(string name, string defType, string defPackage)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -167,33 +147,12 @@ namespace Android.Content.Res
 			return _table.GetId(defType, name);
 		}
 
-		public string GetResourceName(int resid)
-		{
-			string type, name;
-			if (!_table.TryGetName(resid, out type, out name))
-				throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
-			return ActivityThread_PackageName + ":" + type + "/" + name;
-		}
-
 		public string GetResourceEntryName(int resid)
 		{
 			string type, name;
 			if (!_table.TryGetName(resid, out type, out name))
 				throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
 			return name;
-		}
-
-		public string GetResourceTypeName(int resid)
-		{
-			string type, name;
-			if (!_table.TryGetName(resid, out type, out name))
-				throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
-			return type;
-		}
-
-		static string ActivityThread_PackageName
-		{
-			get { return Android.App.ActivityThread.PackageName; }
 		}
 
 		#endregion

@@ -26,10 +26,6 @@ namespace Android.Support.V4.App
 		{
 		}
 
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal int State;
 		internal bool Added;
 
@@ -63,8 +59,6 @@ namespace Android.Support.V4.App
 		{
 			get { return IsAdded && !IsHidden && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible; }
 		}
-
-		public bool RetainInstance { get; set; }
 
 		public Resources Resources
 		{
@@ -218,25 +212,12 @@ namespace Android.Support.V4.App
 			get { return _added.ToList(); }
 		}
 
-		public int BackStackEntryCount
-		{
-			get { return 0; }
-		}
-
 		public Fragment FindFragmentByTag(string tag)
 		{
 			if (tag == null)
 				return null;
 			for (var i = _added.Count - 1; i >= 0; i--)
 				if (_added[i].Tag == tag)
-					return _added[i];
-			return null;
-		}
-
-		public Fragment FindFragmentById(int id)
-		{
-			for (var i = _added.Count - 1; i >= 0; i--)
-				if (_added[i].Id == id)
 					return _added[i];
 			return null;
 		}
@@ -441,11 +422,7 @@ namespace Android.Support.V4.App
 
 	public class FragmentTransaction : Java.Lang.Object
 	{
-		public const int TransitNone = 0;
-		public const int TransitUnset = -1;
-		public const int TransitFragmentOpen = 4097;
 		public const int TransitFragmentFade = 4099;
-		public const int TransitFragmentClose = 8194;
 
 		internal enum OpKind
 		{
@@ -485,10 +462,8 @@ namespace Android.Support.V4.App
 			return this;
 		}
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) { return AddOp(OpKind.Add, fragment, containerViewId, null); }
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) { return AddOp(OpKind.Add, fragment, containerViewId, tag); }
 		public FragmentTransaction Add(Fragment fragment, string tag) { return AddOp(OpKind.Add, fragment, 0, tag); }
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) { return AddOp(OpKind.Replace, fragment, containerViewId, null); }
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) { return AddOp(OpKind.Replace, fragment, containerViewId, tag); }
 		public FragmentTransaction Remove(Fragment fragment) { return AddOp(OpKind.Remove, fragment, 0, null); }
 		public FragmentTransaction Hide(Fragment fragment) { return AddOp(OpKind.Hide, fragment, 0, null); }
@@ -497,11 +472,6 @@ namespace Android.Support.V4.App
 		public FragmentTransaction SetTransition(int transit)
 		{
 			Transition = transit;
-			return this;
-		}
-
-		public FragmentTransaction SetCustomAnimations(int enter, int exit)
-		{
 			return this;
 		}
 
@@ -528,21 +498,12 @@ namespace Android.Support.V4.App
 	[Register("android/support/v4/app/DialogFragment")]
 	public class DialogFragment : Fragment
 	{
-		public const int StyleNormal = 0;
-		public const int StyleNoTitle = 1;
-		public const int StyleNoFrame = 2;
-		public const int StyleNoInput = 3;
-
 		Dialog _dialog;
 		bool _cancelable = true;
 		bool _dismissed;
 		bool _viewDestroyed;
 
 		public DialogFragment()
-		{
-		}
-
-		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -577,19 +538,7 @@ namespace Android.Support.V4.App
 			manager.BeginTransaction().Add(this, tag).Commit();
 		}
 
-		public int Show(FragmentTransaction transaction, string tag)
-		{
-			_dismissed = false;
-			transaction.Add(this, tag);
-			return transaction.Commit();
-		}
-
 		public void Dismiss()
-		{
-			DismissInternal();
-		}
-
-		public void DismissAllowingStateLoss()
 		{
 			DismissInternal();
 		}
@@ -683,10 +632,6 @@ namespace Android.Support.V4.App
 		FragmentManager _fragmentManager;
 
 		public FragmentActivity()
-		{
-		}
-
-		protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

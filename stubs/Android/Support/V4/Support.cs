@@ -73,16 +73,10 @@ namespace Android.Support.V4.App
 
 	public class NotificationCompat : Java.Lang.Object
 	{
-		public const int PriorityDefault = 0;
-		public const int PriorityHigh = 1;
-		public const int PriorityMax = 2;
-		public const int DefaultAll = -1;
-
 		public class Builder : Java.Lang.Object
 		{
 			readonly Context _context;
 			readonly Notification _notification = new Notification();
-			Style _style;
 
 			public Builder(Context context)
 			{
@@ -92,11 +86,7 @@ namespace Android.Support.V4.App
 
 			public Builder SetContentTitle(string title) { _notification.ContentTitle = title; return this; }
 			public Builder SetContentText(string text) { _notification.ContentText = text; return this; }
-			public Builder SetTicker(string tickerText) { _notification.TickerText = tickerText; return this; }
 			public Builder SetSmallIcon(int icon) { _notification.Icon = icon; return this; }
-			public Builder SetWhen(long when) { _notification.When = when; return this; }
-			public Builder SetDefaults(int defaults) { _notification.Defaults = (NotificationDefaults)defaults; return this; }
-			public Builder SetPriority(int pri) { return this; }
 			public Builder SetContentIntent(PendingIntent intent) { _notification.ContentIntent = intent; return this; }
 
 			public Builder SetAutoCancel(bool autoCancel)
@@ -108,52 +98,9 @@ namespace Android.Support.V4.App
 				return this;
 			}
 
-			public Builder SetStyle(Style style)
-			{
-				_style = style;
-				return this;
-			}
-
 			public Notification Build()
 			{
-				var bigText = _style as BigTextStyle;
-				if (bigText != null)
-					_notification.BigText = bigText.Text;
 				return _notification;
-			}
-		}
-
-		public abstract class Style : Java.Lang.Object
-		{
-		}
-
-		public class BigTextStyle : Style
-		{
-			public BigTextStyle()
-			{
-			}
-
-			public BigTextStyle(Builder builder)
-			{
-				builder.SetStyle(this);
-			}
-
-			internal string Text { get; private set; }
-
-			public BigTextStyle BigText(string cs)
-			{
-				Text = cs;
-				return this;
-			}
-
-			public BigTextStyle SetBigContentTitle(string title)
-			{
-				return this;
-			}
-
-			public BigTextStyle SetSummaryText(string cs)
-			{
-				return this;
 			}
 		}
 	}
@@ -184,10 +131,6 @@ namespace Android.Support.V4.View
 
 	public static class MenuItemCompat
 	{
-		public const int ShowAsActionNever = 0;
-		public const int ShowAsActionIfRoom = 1;
-		public const int ShowAsActionAlways = 2;
-
 		public static View GetActionView(IMenuItem item)
 		{
 			return item.ActionView;
@@ -212,10 +155,6 @@ namespace Android.Support.V4.View
 		readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
 
 		protected PagerAdapter()
-		{
-		}
-
-		protected PagerAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -293,17 +232,7 @@ namespace Android.Support.V4.View
 		int _current;
 		int _offscreenPageLimit = 1;
 
-		public ViewPager(Context context) : base(context)
-		{
-			_observer = new Observer(this);
-		}
-
 		public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-			_observer = new Observer(this);
-		}
-
-		protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 			_observer = new Observer(this);
 		}
@@ -318,11 +247,6 @@ namespace Android.Support.V4.View
 			}
 
 			public override void OnChanged()
-			{
-				_pager.DataSetChanged();
-			}
-
-			public override void OnInvalidated()
 			{
 				_pager.DataSetChanged();
 			}
@@ -367,11 +291,6 @@ namespace Android.Support.V4.View
 		{
 			get { return _current; }
 			set { SetCurrentItem(value, true); }
-		}
-
-		public void SetCurrentItem(int item)
-		{
-			SetCurrentItem(item, true);
 		}
 
 		public void SetCurrentItem(int item, bool smoothScroll)
@@ -482,7 +401,6 @@ namespace Android.Support.V4.Widget
 	public class DrawerLayout : ViewGroup
 	{
 		public const int StateIdle = 0;
-		public const int StateDragging = 1;
 		public const int StateSettling = 2;
 
 		public interface IDrawerListener
@@ -496,26 +414,13 @@ namespace Android.Support.V4.Widget
 		readonly HashSet<View> _open = new HashSet<View>();
 		IDrawerListener _listener;
 
-		public DrawerLayout(Context context) : base(context)
-		{
-		}
-
 		public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public DrawerLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
-		{
-		}
-
-		protected DrawerLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, int gravity) : base(width, height) { Gravity = gravity; }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
 			{
 				var other = source as LayoutParams;
@@ -653,11 +558,6 @@ namespace Android.Support.V4.Widget
 		public bool IsDrawerVisible(int drawerGravity)
 		{
 			return IsDrawerOpen(drawerGravity);
-		}
-
-		public bool IsDrawerVisible(View drawer)
-		{
-			return IsDrawerOpen(drawer);
 		}
 
 		internal bool IsAnyDrawerOpen

@@ -1,7 +1,5 @@
 // Part of the plain stand-in for the Android support library v7 (appcompat, cardview): AppCompatActivity/ActionBarActivity with SupportActionBar, the support ActionBar, CardView.
-using System;
 using Android.Content;
-using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 
@@ -11,10 +9,6 @@ namespace Android.Support.V7.App
 	public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
 	{
 		public AppCompatActivity()
-		{
-		}
-
-		protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -29,10 +23,6 @@ namespace Android.Support.V7.App
 	public class ActionBarActivity : AppCompatActivity
 	{
 		public ActionBarActivity()
-		{
-		}
-
-		protected ActionBarActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
@@ -65,12 +55,5 @@ namespace Android.Support.V7.Widget
 		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public CardView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
-
-		public Color CardBackgroundColor { get; private set; } = Color.White;
-
-		public void SetCardBackgroundColor(Color color)
-		{
-			CardBackgroundColor = color;
-		}
 	}
 }

@@ -41,11 +41,9 @@ namespace MelleRio.Core
 
         private IList<InfoItem> _items = new List<InfoItem>();
 
-        public void Init(bool asRootRequiringBackAction = false, bool closeableSelf = false, bool isModal = false)
+        public void Init(bool asRootRequiringBackAction = false)
         {
             AsRootRequiringBackAction = asRootRequiringBackAction;
-            CloseableSelf = closeableSelf;
-            IsModal = isModal;
         }
 
         public override void Start()
@@ -66,10 +64,6 @@ namespace MelleRio.Core
         }
 
         public bool AsRootRequiringBackAction { get; private set; }
-
-        public bool CloseableSelf { get; private set; }
-
-        public bool IsModal { get; private set; }
 
         public IList<InfoItem> Items
         {

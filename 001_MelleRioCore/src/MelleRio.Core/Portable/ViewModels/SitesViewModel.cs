@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;

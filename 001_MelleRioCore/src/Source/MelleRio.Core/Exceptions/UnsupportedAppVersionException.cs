@@ -10,12 +10,6 @@ namespace MelleRio.Core
 		public UnsupportedAppVersionException(string protocolVersion, string clientId)
 			: base("Unsupported app version: protocol " + protocolVersion + ", client " + clientId)
 		{
-			ProtocolVersion = protocolVersion;
-			ClientId = clientId;
 		}
-
-		public string ProtocolVersion { get; private set; }
-
-		public string ClientId { get; private set; }
 	}
 }
