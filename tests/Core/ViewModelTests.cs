@@ -79,11 +79,13 @@ namespace MelleRio.Tests.Core
 			{
 				var cards = app.Views.Show<SitesCardViewModel>();
 				Wait.Until(() => cards.Cameras.Count == 3);
-				var warehouse = cards.Cameras.First(c => c.Site.SiteId == "1001");
 				cards.VisibleRows = new[] { 0, 1, 2 };
+				// the site refresh and its message each rebuild the cards, so the card is looked up again
+				Func<SiteCameraGroup> card = () => cards.Cameras.First(c => c.Site.SiteId == "1001");
+				var warehouse = card();
 				Assert.Equal(new[] { "Gate", "Loading Dock", "Back Yard" }, new[] { warehouse.Camera1.Name, warehouse.Camera2.Name, warehouse.Camera3.Name });
-				Wait.Until(() => warehouse.ImageCamera1 != null);
-				Assert.Null(warehouse.ImageCamera3);
+				Wait.Until(() => card().ImageCamera1 != null);
+				Assert.Null(card().ImageCamera3);
 
 				warehouse.MoreCommand.Execute();
 				Assert.Equal("1001", app.Views.Last<CameraListViewModel>().ParameterValues["siteId"]);

@@ -124,7 +124,7 @@ namespace MelleRio.Tests.Droid
 				Assert.Equal("Events", Title(app));
 				OpenDrawerItem(app, 4);
 				app.WaitFor(() => app.Current is ImprintView);
-				app.WaitFor(() => app.Find<WebView>(Resource.Id.webView).Data.Contains("<h1>Imprint</h1>"));
+				app.WaitFor(() => app.Find<WebView>(Resource.Id.webView).Data?.Contains("<h1>Imprint</h1>") == true);
 				ActivityThread.PressBack();
 				app.WaitFor(() => app.Current is SitesView);
 			}

@@ -98,7 +98,7 @@ namespace MelleRio.Tests
 			Mvx.Resolve<IDataPollingService>().StopPolling();
 			Mvx.Resolve<ICameraImageUpdateService>().StopImageUpdate();
 			Server.Dispose();
-			Directory.Delete(DataFolder, true);
+			Paths.DeleteFolder(DataFolder);
 		}
 
 		#region the tests' platform
@@ -262,6 +262,23 @@ namespace MelleRio.Tests
 	public static class Paths
 	{
 		public static readonly string Root = FindRoot();
+
+		/// <summary>Deletes a test's data folder; a service may still be finishing a write into it.</summary>
+		public static void DeleteFolder(string folder)
+		{
+			for (var attempt = 1; ; attempt++)
+			{
+				try
+				{
+					Directory.Delete(folder, true);
+					return;
+				}
+				catch (IOException) when (attempt < 20)
+				{
+					Thread.Sleep(100);
+				}
+			}
+		}
 
 		static string FindRoot()
 		{

@@ -120,7 +120,7 @@ namespace MelleRio.Tests
 			Environment.SetEnvironmentVariable("HOME", _home);
 			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", _documents);
 			Server.Dispose();
-			Directory.Delete(DataFolder, true);
+			Paths.DeleteFolder(DataFolder);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Text;
-using System.Threading.Tasks;
 
 namespace MelleRio.Core
 {
@@ -19,9 +18,11 @@ namespace MelleRio.Core
 
         protected abstract string AssetName { get; }
 
-        public override async void Start()
+        /// <summary>Loads the page once the view is bound to it.</summary>
+        public override void OnViewModelWillAppear()
         {
-            HtmlString = await Task.Run(() => Encoding.UTF8.GetString(_assetBundleService.ReadData(AssetName)));
+            base.OnViewModelWillAppear();
+            HtmlString = Encoding.UTF8.GetString(_assetBundleService.ReadData(AssetName));
         }
 
         public string HtmlString
