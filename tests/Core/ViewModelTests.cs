@@ -57,7 +57,7 @@ namespace MelleRio.Tests.Core
 				Assert.Equal("common_error: login_error", app.Alerts.Last);
 				attempt("127.0.0.1", "demo", "wrong");
 				Assert.Equal("common_error: login_error", app.Alerts.Last);
-				Assert.Equal(string.Empty, login.Password);
+				Wait.Until(() => login.Password == string.Empty); // cleared after the alert
 				attempt("no-such-server.invalid", "demo", "demo1234");
 				Assert.Equal("common_error: login_server_unavailable", app.Alerts.Last);
 				app.VersionName = "0.9";

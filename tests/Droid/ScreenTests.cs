@@ -46,7 +46,7 @@ namespace MelleRio.Tests.Droid
 				app.LogIn("wrong");
 				Assert.Equal("Login failed. Please check your user name and password.", app.Alert.Message);
 				ActivityThread.PressDialogButton("OK");
-				Assert.Equal("", ActivityThread.Invoke(() => app.Find<EditText>(Resource.Id.LoginPassword).Text));
+				app.WaitFor(() => app.Find<EditText>(Resource.Id.LoginPassword).Text == ""); // cleared after the alert
 
 				app.LogIn("demo1234");
 				Assert.IsType<SitesView>(app.Current);
@@ -207,7 +207,7 @@ namespace MelleRio.Tests.Droid
 				var report = app.Server.Store.CrashReports.Single();
 				Assert.Equal(new[] { "SiteMonitorAndroid", "exception.txt" }, new[] { report.Identifier, report.Filename });
 				Assert.Contains("Exception", report.Body);
-				Assert.False(File.Exists(Path.Combine(app.FilesFolder, "exception.txt")));
+				app.WaitFor(() => !File.Exists(Path.Combine(app.FilesFolder, "exception.txt"))); // deleted once posted
 			}
 		}
 	}
