@@ -2,86 +2,62 @@
 // (Email, FieldBinding, MethodBinding, ResourceLoader, WebBrowser, Color, DownloadCache): loading them registers nothing.
 using Cirrious.CrossCore.Plugins;
 
-namespace Cirrious.MvvmCross.Plugins.Email
+namespace Cirrious.CrossCore.Plugins
 {
-	public class PluginLoader : IMvxPluginLoader
+	/// <summary>The loader of a plugin that registers nothing.</summary>
+	public abstract class MvxEmptyPluginLoader : IMvxPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
 		public void EnsureLoaded ()
 		{
 		}
+	}
+}
+
+namespace Cirrious.MvvmCross.Plugins.Email
+{
+	public class PluginLoader : MvxEmptyPluginLoader
+	{
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.FieldBinding
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.MethodBinding
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.ResourceLoader
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.WebBrowser
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.Color
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }
 
 namespace Cirrious.MvvmCross.Plugins.DownloadCache
 {
-	public class PluginLoader : IMvxPluginLoader
+	public class PluginLoader : MvxEmptyPluginLoader
 	{
-		public static readonly PluginLoader Instance = new PluginLoader ();
-
-		public void EnsureLoaded ()
-		{
-		}
 	}
 }

@@ -59,43 +59,15 @@ namespace Cirrious.MvvmCross.ViewModels
 		bool CanExecute ();
 	}
 
-	/// <summary>A command that can always execute (no caller gives it a condition).</summary>
-	public class MvxCommand : IMvxCommand
+	/// <summary>A command without a parameter.</summary>
+	public class MvxCommand : MvxCommand<object>
 	{
-		readonly Action _execute;
-
-		public MvxCommand (Action execute)
+		public MvxCommand (Action execute) : base (parameter => execute ())
 		{
-			_execute = execute;
-		}
-
-		public event EventHandler CanExecuteChanged {
-			add { }
-			remove { }
-		}
-
-		public bool CanExecute (object parameter)
-		{
-			return true;
-		}
-
-		public bool CanExecute ()
-		{
-			return true;
-		}
-
-		public void Execute (object parameter)
-		{
-			_execute ();
-		}
-
-		public void Execute ()
-		{
-			_execute ();
 		}
 	}
 
-	/// <summary>A command with a parameter, converted to T where it comes as another type.</summary>
+	/// <summary>A command with a parameter, converted to T where it comes as another type; it can always execute (no caller gives it a condition).</summary>
 	public class MvxCommand<T> : IMvxCommand
 	{
 		readonly Action<T> _execute;
