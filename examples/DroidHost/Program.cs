@@ -179,8 +179,9 @@ namespace DroidHost
 				return null;
 			}
 			case "tap": {
-				if (words.Count != 2)
-					return "usage: tap <id> | tap \"<text>\"";
+				var index = 0;
+				if (words.Count < 2 || words.Count > 3 || (words.Count == 3 && (words[1].Quoted || !int.TryParse(words[2].Text, out index) || index < 0)))
+					return "usage: tap <id> [n] | tap \"<text>\"";
 				View view;
 				if (words[1].Quoted) {
 					var text = words[1].Text;
@@ -188,7 +189,7 @@ namespace DroidHost
 					if (view == null)
 						return "no view with the text \"" + text + "\" is shown" + (DialogOpen() ? " in the open dialog" : "");
 				} else {
-					var error = FindById(words[1].Text, out view);
+					var error = FindById(words[1].Text, out view, index);
 					if (error != null)
 						return error;
 				}
@@ -372,16 +373,20 @@ namespace DroidHost
 			}
 		}
 
-		// A shown view by its id name, in the window that takes input (an open dialog, else the current activity).
-		static string FindById(string name, out View view)
+		// The index-th shown view (from 0) with that id name, in the window that takes input (an open dialog, else the current activity).
+		static string FindById(string name, out View view, int index = 0)
 		{
 			int id;
 			view = null;
 			if (!_printer.TryGetId(name, out id))
 				return "unknown id " + name;
-			view = ActivityThread.Invoke(() => ScreenPrinter.ShownViews().FirstOrDefault(v => v.Id == id));
-			if (view != null)
+			var views = ActivityThread.Invoke(() => ScreenPrinter.ShownViews().Where(v => v.Id == id).ToList());
+			if (index < views.Count) {
+				view = views[index];
 				return null;
+			}
+			if (views.Count > 0)
+				return "no view #" + name + " " + index + " is shown (" + views.Count + " shown, counting from 0)";
 			return DialogOpen() ? "no view #" + name + " in the open dialog (press a button or back first)" : "no view #" + name + " is shown";
 		}
 
