@@ -33,6 +33,9 @@ namespace MelleRio.Tests.Core
 				Assert.IsType<UnauthorizedAccessException>(Calls.Failure((ok, failed) => login.DoLogin(_ => ok(), failed)));
 				app.LogIn("no-such-server.invalid", "demo", "demo1234");
 				Assert.IsType<ServerUnavailableException>(Calls.Failure((ok, failed) => login.DoLogin(_ => ok(), failed)));
+				// this machine under a name that the server's certificate was not issued for
+				app.LogIn("crashreports.example", "demo", "demo1234");
+				Assert.IsType<ServerUnavailableException>(Calls.Failure((ok, failed) => login.DoLogin(_ => ok(), failed)));
 				app.LogIn("127.0.0.1", "demo", "demo1234");
 				app.VersionName = "0.9";
 				Assert.IsType<UnsupportedAppVersionException>(Calls.Failure((ok, failed) => login.DoLogin(_ => ok(), failed)));
@@ -192,6 +195,10 @@ namespace MelleRio.Tests.Core
 				Assert.Equal(app.Server.Store.PlaceholderJpeg, File.ReadAllBytes(image.FileUrl));
 				Assert.Equal(app.Server.Store.PlaceholderMp4, File.ReadAllBytes(video.FileUrl.LocalPath));
 				Assert.StartsWith(app.Resolve<IMvxFileStore>().NativePath("temp"), image.FileUrl);
+
+				// without the cache the clip is downloaded again
+				Calls.Result<Video>((ok, failed) => downloads.LoadVideoFileFromUrl(new Uri(alarm.ClipUrl), "video", false, (loaded, url) => ok(loaded), failed));
+				Assert.Equal(2, app.Server.Store.Requests.Count(r => r.Path.EndsWith("/alarms/3001/clip.mp4") && r.StatusCode == 200));
 			}
 		}
 

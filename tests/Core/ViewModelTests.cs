@@ -91,6 +91,10 @@ namespace MelleRio.Tests.Core
 				Assert.Equal("1001", app.Views.Last<CameraListViewModel>().ParameterValues["siteId"]);
 				warehouse.Camera2Command.Execute();
 				Assert.Equal("2002", app.Views.Last<CameraDetailViewModel>().ParameterValues["VideoInputId"]);
+
+				// rows past the last card are left out of the polling
+				cards.VisibleRows = new[] { 2, 3 };
+				Assert.Equal(new[] { cards.Cameras[2].Camera1 }, app.Resolve<IDataPollingService>().CurrentCameras);
 			}
 		}
 
@@ -133,6 +137,11 @@ namespace MelleRio.Tests.Core
 
 				warehouse.DetailCommand.Execute(warehouse.AvailableCameras[0]);
 				Assert.Equal("2001", app.Views.Last<CameraDetailViewModel>().ParameterValues["VideoInputId"]);
+
+				// the user's rights as the server has them now
+				app.Server.Store.FindUser("demo").ManualArmingAllowed = false;
+				Calls.Result<User>((ok, failed) => app.Resolve<IUserDataService>().RefreshUser(ok, failed));
+				Assert.False(app.Views.Show<CameraListViewModel>(new { siteId = "1001" }).IsArmingAllowed);
 			}
 		}
 
@@ -186,6 +195,13 @@ namespace MelleRio.Tests.Core
 				Assert.Equal(Quality.Excellent, app.Resolve<IQualityService>().GetPreferedQuality(false));
 				fullscreen.CloseCommand.Execute();
 				Assert.Contains(fullscreen, app.Views.Closed);
+
+				// a camera that the site does not have: no title, no arrows, and the cameras' refresh finds none either
+				var lost = app.Views.Show<CameraDetailFullscreenViewModel>(new { SiteId = "1001", VideoInputId = "2009" });
+				Assert.Equal(new object[] { null, true, true }, new object[] { lost.Title, lost.NavigationButtonLeftHidden, lost.NavigationButtonRightHidden });
+				var warehouse = app.Resolve<ISiteDataService>().GetSite("1001");
+				app.Resolve<Cirrious.MvvmCross.Plugins.Messenger.IMvxMessenger>().Publish(new CameraDataRefreshedMessage(this, warehouse, app.Resolve<ICameraDataService>().GetCamerasForSite(warehouse)));
+				Assert.Null(lost.CurrentCamera);
 			}
 		}
 
@@ -267,6 +283,18 @@ namespace MelleRio.Tests.Core
 				detail.ScreenshotCommand.Execute();
 				Wait.Until(() => app.Alerts.Last == "common_success: camera_roll_imageandvideo_save_success");
 				Assert.Equal(2, Directory.GetFiles(app.GalleryFolder).Length);
+
+				// a snapshot that the server has only later is loaded when the events are refreshed
+				var tampering = app.Server.Store.Alarms.Single(a => a.AlarmId == "3003");
+				var refreshes = 0;
+				app.Resolve<Cirrious.MvvmCross.Plugins.Messenger.IMvxMessenger>().Subscribe<EventRefreshedMessage>(message => refreshes++);
+				tampering.HasSnapshot = false;
+				Calls.Result<System.Collections.Generic.IList<EventItem>>((ok, failed) => app.Resolve<IEventDataService>().RefreshEvents(ok, failed));
+				Wait.Until(() => refreshes == 1);
+				var later = app.Views.Show<EventDetailViewModel>(new { alarmId = "3003" });
+				tampering.HasSnapshot = true;
+				Calls.Result<System.Collections.Generic.IList<EventItem>>((ok, failed) => app.Resolve<IEventDataService>().RefreshEvents(ok, failed));
+				Wait.Until(() => later.ScreenshotImage != null);
 			}
 		}
 

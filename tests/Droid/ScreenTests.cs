@@ -71,6 +71,9 @@ namespace MelleRio.Tests.Droid
 				app.Item(Resource.Id.cameraListView, 1);
 				app.WaitFor(() => Shown(app).Single() is CameraDetailView);
 				app.WaitFor(() => ActivityThread.GetOptionsMenu(app.Current).FindItem(Resource.Id.menu_sites_grid_screenshot).IsEnabled);
+				// the hidden cards and list stay hidden when the app comes back from the background
+				ActivityThread.Invoke(() => ((FragmentActivity)app.Current).SupportFragmentManager.Fragments.Where(f => f.IsHidden).ToList().ForEach(f => { f.OnStop(); f.OnStart(); }));
+				Assert.Equal("Warehouse North", ActivityThread.Invoke(() => ((Android.Support.V7.App.ActionBarActivity)app.Current).SupportActionBar.Subtitle));
 				Assert.Equal("3", ActivityThread.Invoke(() => ((BadgeableImageView)MenuItemCompat.GetActionView(ActivityThread.GetOptionsMenu(app.Current).FindItem(Resource.Id.menu_sites_grid_events))).Text));
 
 				ActivityThread.PressBack();
@@ -79,6 +82,24 @@ namespace MelleRio.Tests.Droid
 				app.WaitFor(() => Shown(app).Single() is SitesCardView);
 				ActivityThread.PressBack();
 				app.WaitFor(() => !ActivityThread.Activities.Any());
+			}
+		}
+
+		[Fact]
+		public void TheFullscreenImageTakesATapWhileNotZoomedIn()
+		{
+			using (var app = new DroidApp())
+			{
+				app.WaitFor(() => app.Find<ListView>(Resource.Id.sitesViewList)?.ChildCount == 3);
+				app.Tap(Resource.Id.camera1LiveImageView);
+				app.WaitFor(() => app.Find<ZoomableMvxImageView>(Resource.Id.LiveImageView)?.ImageUrl != null);
+				app.Tap(Resource.Id.LiveImageView);
+				app.WaitFor(() => app.Current is CameraDetailFullscreenView && app.Find<ZoomableMvxImageView>(Resource.Id.LiveImageView)?.ZoomEnabled == true);
+				var image = app.Find<ZoomableMvxImageView>(Resource.Id.LiveImageView);
+				var clicks = 0;
+				ActivityThread.Invoke(() => image.Click += (sender, e) => clicks++);
+				app.Tap(Resource.Id.LiveImageView);
+				Assert.Equal(1, clicks);
 			}
 		}
 
@@ -119,14 +140,19 @@ namespace MelleRio.Tests.Droid
 				Assert.False(ActivityThread.Invoke(() => app.Current.FindViewById<DrawerLayout>(Resource.Id.sites_view_menu_drawer).IsDrawerOpen(GravityCompat.Start)));
 				Assert.Equal("Map", Title(app));
 
-				OpenDrawerItem(app, 2);
-				app.WaitFor(() => Shown(app).OfType<EventListView>().Any());
-				Assert.Equal("Events", Title(app));
+				// the map pauses while the imprint covers it
+				var map = app.Find<Android.Gms.Maps.MapView>(Resource.Id.mapview);
 				OpenDrawerItem(app, 4);
 				app.WaitFor(() => app.Current is ImprintView);
 				app.WaitFor(() => app.Find<WebView>(Resource.Id.webView).Data?.Contains("<h1>Imprint</h1>") == true);
+				Assert.Equal("paused", map.LifecycleState);
 				ActivityThread.PressBack();
 				app.WaitFor(() => app.Current is SitesView);
+				Assert.Equal("resumed", map.LifecycleState);
+
+				OpenDrawerItem(app, 2);
+				app.WaitFor(() => Shown(app).OfType<EventListView>().Any());
+				Assert.Equal("Events", Title(app));
 			}
 		}
 

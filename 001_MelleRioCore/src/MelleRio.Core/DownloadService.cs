@@ -72,7 +72,7 @@ namespace MelleRio.Core
 			var cacheKey = downloadUrl.AbsoluteUri + ".mp4";
 
 			Video cachedVideo;
-			if (_cacheService.TryGetObject (cacheKey, out cachedVideo)) {
+			if (useCache && _cacheService.TryGetObject (cacheKey, out cachedVideo)) {
 				dispatcher.RequestMainThreadAction (() => {
 					onSucceeded.Invoke(cachedVideo, downloadUrl);
 				});

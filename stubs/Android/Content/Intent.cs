@@ -98,4 +98,10 @@ namespace Android.Content
 			return "Intent { " + string.Join(" ", parts) + " }";
 		}
 	}
+
+	// What StartActivity throws when no activity handles the intent.
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException(string message) : base(message) { }
+	}
 }

@@ -38,7 +38,7 @@ namespace MelleRio.Core
 			{
 				if (_siteToCameras == null)
 				{
-					_siteToCameras = ReadAllCameras();
+					System.Threading.Interlocked.CompareExchange(ref _siteToCameras, ReadAllCameras(), null);
 				}
 				return _siteToCameras;
 			}
@@ -182,7 +182,7 @@ namespace MelleRio.Core
 
 		private IDictionary<Site, IList<Camera>> ReadAllCameras()
 		{
-			var dictionary = new Dictionary<Site, IList<Camera>>();
+			var dictionary = new System.Collections.Concurrent.ConcurrentDictionary<Site, IList<Camera>>();
 
 			var sites = _siteDataService.Sites;
 			foreach (var site in sites)

@@ -53,6 +53,7 @@ namespace MelleRio.Core
 				var user = await _userService.GetUser();
 
 				await _localStorageService.WriteUser(user);
+				_user = user;
 
 				if (onSucceeded != null)
 				{

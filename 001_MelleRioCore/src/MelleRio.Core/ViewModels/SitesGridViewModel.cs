@@ -83,6 +83,10 @@ namespace MelleRio.Core
     {
       var dictionary = new Dictionary<Site, List<SiteCameraPair>>();
       var completed = 0;
+      if (sites.Count == 0)
+      {
+        UpdateCameraList(dictionary, sites);
+      }
       foreach (var site in sites)
       {
         _cameraDataService.RefreshCamerasForSite(site, (IList<Camera> cameras) =>
@@ -106,8 +110,7 @@ namespace MelleRio.Core
             dictionary.Add(site, pairs);
           }
 
-          completed++;
-          if (completed == sites.Count)
+          if (System.Threading.Interlocked.Increment(ref completed) == sites.Count)
           {
             UpdateCameraList(dictionary, sites);
           }
@@ -117,8 +120,7 @@ namespace MelleRio.Core
         {
           Mvx.Trace("Error while loading cameras for site {0}: {1}", site, exception);
 
-          completed++;
-          if (completed == sites.Count)
+          if (System.Threading.Interlocked.Increment(ref completed) == sites.Count)
           {
             UpdateCameraList(dictionary, sites);
           }

@@ -233,7 +233,9 @@ namespace MelleRio.Core
     private void StartMonitoringLocateNewSiteMessage()
     {
       var messenger = Mvx.Resolve<IMvxMessenger>();
-      _locateSiteMessageToken = messenger.Subscribe<LocateNewSiteMessage>(OnLocateNewSite);
+      // still subscribed when coming back from the locate site screen
+      if (_locateSiteMessageToken == null)
+        _locateSiteMessageToken = messenger.Subscribe<LocateNewSiteMessage>(OnLocateNewSite);
     }
 
     private void StopMonitoringLocateNewSiteMessage()

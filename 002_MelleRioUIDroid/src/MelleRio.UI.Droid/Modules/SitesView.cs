@@ -290,7 +290,7 @@ namespace MelleRio.UI.Droid
                         if (eventsMenuItem != null)
                         {
                             var actionView = MenuItemCompat.GetActionView(eventsMenuItem) as BadgeableImageView;
-                            actionView.Click += (sender, e) => ShowEventsViewModel();
+                            actionView.Click += (sender, e) => { if (MayDisplayEventsList()) ShowEventsViewModel(); };
                             bindingSet.Bind(actionView).For(v => v.Text).To(vm => vm.UnreadEvents);
                         }
                         bindingSet.Apply();

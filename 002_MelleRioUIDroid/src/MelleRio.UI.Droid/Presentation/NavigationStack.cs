@@ -12,6 +12,7 @@ namespace MelleRio.UI.Droid
 	public class NavigationStack
 	{
 		private const string TagsSavedStateKey = "NavigationStackTags";
+		private const string NextTagNumberSavedStateKey = "NavigationStackNextTagNumber";
 
 		private readonly FragmentManager _fragmentManager;
 		private readonly int _containerId;
@@ -105,6 +106,7 @@ namespace MelleRio.UI.Droid
 		public void OnSaveInstanceState(Bundle outState)
 		{
 			outState.PutString(TagsSavedStateKey + _containerId, string.Join("\n", _fragments.Select(f => f.Tag)));
+			outState.PutInt(NextTagNumberSavedStateKey + _containerId, _nextTagNumber);
 		}
 
 		public void OnRestoreSavedInstanceState(Bundle savedInstanceState)
@@ -115,7 +117,7 @@ namespace MelleRio.UI.Droid
 			{
 				_fragments.AddRange(tags.Split('\n').Select(tag => _fragmentManager.FindFragmentByTag(tag)).Where(f => f != null));
 			}
-			_nextTagNumber = _fragments.Count;
+			_nextTagNumber = savedInstanceState.GetInt(NextTagNumberSavedStateKey + _containerId, _fragments.Count);
 		}
 
 		private void RemoveAll(FragmentTransaction transaction)

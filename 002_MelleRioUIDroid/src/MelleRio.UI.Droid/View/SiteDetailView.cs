@@ -58,7 +58,7 @@ namespace MelleRio.UI.Droid
 		private void UpdateVisibleRows()
 		{
 			var rows = new List<int> ();
-			for (int r = _gridView.FirstVisiblePosition; r < _gridView.LastVisiblePosition; r++) {
+			for (int r = _gridView.FirstVisiblePosition; r <= _gridView.LastVisiblePosition; r++) {
 				rows.Add (r);
 			}
 			this.ViewModel.VisibleRows = rows;

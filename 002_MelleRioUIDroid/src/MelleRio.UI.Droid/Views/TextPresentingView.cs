@@ -38,7 +38,10 @@ namespace MelleRio.UI.Droid
             var webViewClient = new CustomProtocolsSupportingClient ();
             webViewClient.OpenCustomProtocolUrl += (sender, url) => {
                 var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
-                StartActivity(intent);
+                try {
+                    StartActivity(intent);
+                } catch (ActivityNotFoundException) {
+                }
             };
 
 			_webView = FindViewById<WebView>(Resource.Id.webView);

@@ -27,7 +27,8 @@ namespace QuasaDex.Shared
 				return true;
 			}
 
-			if (certificate == null)
+			// a registered issuer stands in for an unknown root only; it does not make up for a wrong host name
+			if (certificate == null || sslPolicyErrors != SslPolicyErrors.RemoteCertificateChainErrors)
 			{
 				return false;
 			}

@@ -38,11 +38,17 @@ namespace QuasaDex.Shared
 			if (File.Exists(exceptionDumpFileName))
 			{
 				var exceptionDump = File.ReadAllText(exceptionDumpFileName, System.Text.Encoding.UTF8);
-				File.Delete(exceptionDumpFileName);
 
 				var httpContent = new StringContent(exceptionDump, System.Text.Encoding.UTF8);
 				_httpClient.PostAsync(MailerBaseUrl + "?" + MailerParamIdentifier + "=" + _projectIdentifier + 
-					"&" + MailerParamFilename + "=" + "exception.txt", httpContent);
+					"&" + MailerParamFilename + "=" + "exception.txt", httpContent).ContinueWith(post =>
+				{
+					// the dump is kept until the mailer has taken it
+					if (post.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && post.Result.IsSuccessStatusCode)
+					{
+						File.Delete(exceptionDumpFileName);
+					}
+				});
 			}
 		}
 

@@ -160,7 +160,8 @@ namespace MelleRio.Core
         public MvxRestRequest CreateUpdatePushSettingsMvxRestRequest()
         {
             string url = GetBaseUrlString() + "/" + ProtocolVersionString + "/notification_settings";
-			string body = "{ \"userDevice\" : {\"deviceId\": \"" + _deviceInfoService.UniqueDeviceId + "\", \"deviceName\": \"" + _deviceInfoService.DeviceName + "\", \"deviceToken\": \"" + _deviceInfoService.PushToken + "\", \"enabled\": " + _deviceInfoService.PushEnabled.ToString().ToLowerInvariant() + ", \"deviceType\": \"" + _deviceInfoService.DeviceType + "\"}}";
+            var jsonConverter = Mvx.Resolve<IMvxJsonConverter>();
+			string body = "{ \"userDevice\" : {\"deviceId\": \"" + _deviceInfoService.UniqueDeviceId + "\", \"deviceName\": " + jsonConverter.SerializeObject(_deviceInfoService.DeviceName) + ", \"deviceToken\": \"" + _deviceInfoService.PushToken + "\", \"enabled\": " + _deviceInfoService.PushEnabled.ToString().ToLowerInvariant() + ", \"deviceType\": \"" + _deviceInfoService.DeviceType + "\"}}";
             return CreateMvxRestRequest(url, body);
         }
 

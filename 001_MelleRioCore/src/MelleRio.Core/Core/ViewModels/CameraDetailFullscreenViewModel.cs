@@ -162,7 +162,7 @@ namespace MelleRio.Core
 		private void OnCameraDataUpdated(MvxMessage cameraDataUpdated)
 		{
 			IList<Camera> cameras = _cameraDataService.GetCamerasForSite (_currentSite);
-			UpdateCameras (cameras, CurrentCamera.VideoInputId);
+			UpdateCameras (cameras, CurrentCamera != null ? CurrentCamera.VideoInputId : null);
 		}
 
 		private void OnImageUpdated(Camera camera, Image image)
@@ -308,7 +308,7 @@ namespace MelleRio.Core
 		{
 			get
 			{
-				return _cameras == null || _cameras.Count < 2 || (_cameras.Count >= 2 && OverlayHidden) || CurrentCamera.Equals(_cameras.FirstOrDefault());
+				return _cameras == null || _cameras.Count < 2 || (_cameras.Count >= 2 && OverlayHidden) || CurrentCamera == null || CurrentCamera.Equals(_cameras.FirstOrDefault());
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace MelleRio.Core
 		{
 			get
 			{
-				return _cameras == null || _cameras.Count < 2 || (_cameras.Count >= 2 && OverlayHidden) || CurrentCamera.Equals(_cameras.LastOrDefault());
+				return _cameras == null || _cameras.Count < 2 || (_cameras.Count >= 2 && OverlayHidden) || CurrentCamera == null || CurrentCamera.Equals(_cameras.LastOrDefault());
 			}
 		}
 
@@ -410,7 +410,7 @@ namespace MelleRio.Core
 		{
 			get
 			{
-                return CurrentCamera.Name;
+                return CurrentCamera != null ? CurrentCamera.Name : null;
             }
 		}	
 

@@ -286,6 +286,8 @@ namespace MelleRio.Core
                     });
                 };
 
+                updateSiteOnMainThread(value);
+
                 _siteArmingService.SetSiteArmed(Site.SiteId, value, () =>
                 {
                     Mvx.Trace("Successfully changed armed status of site to: " + value);
@@ -300,8 +302,6 @@ namespace MelleRio.Core
 
                     updateSiteOnMainThread(oldValue);
                 });
-
-                updateSiteOnMainThread(value);
             }
         }
 

@@ -40,6 +40,7 @@ namespace MelleRio.Core
                     lock (UserLock)
                     {
                         var filename = GetUserFileName();
+                        BookmarkInFileList(filename);
                         SaveToFile(user, filename);
                     }
                 });

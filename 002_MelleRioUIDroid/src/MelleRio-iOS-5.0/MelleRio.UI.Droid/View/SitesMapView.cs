@@ -83,6 +83,10 @@ namespace MelleRio.UI.Droid
 			base.OnResume ();
 		    _mapView.OnResume ();
 
+			if (_map == null) {
+				return;
+			}
+
 			// Restore map zoom and center. We don't want to use the mvx UI binding here, because it makes
 			// the app way too slow.
 			if (ViewModel.LastMapZoom != 0.0f) {
@@ -99,10 +103,11 @@ namespace MelleRio.UI.Droid
 		public override void OnPause ()
 		{
 			base.OnPause ();
+			_mapView.OnPause ();
 
 			// Save map zoom 
-			CameraPosition cp = _map.CameraPosition;
-			if (cp.Zoom != 0.0f) {
+			CameraPosition cp = _map != null ? _map.CameraPosition : null;
+			if (cp != null && cp.Zoom != 0.0f) {
 				ViewModel.LastMapZoom = cp.Zoom;
 				ViewModel.LastMapCenterLatitude = (float) cp.Target.Latitude;
 				ViewModel.LastMapCenterLongitude = (float) cp.Target.Longitude;
@@ -112,8 +117,8 @@ namespace MelleRio.UI.Droid
 		public override void OnDestroy ()
 		{
 			if (_mapView != null) {
-				CameraPosition cp = _map.CameraPosition;
-				if (cp.Zoom != 0.0f) {
+				CameraPosition cp = _map != null ? _map.CameraPosition : null;
+				if (cp != null && cp.Zoom != 0.0f) {
 					ViewModel.LastMapZoom = cp.Zoom;
 					ViewModel.LastMapCenterLatitude = (float)cp.Target.Latitude;
 					ViewModel.LastMapCenterLongitude = (float)cp.Target.Longitude;
@@ -137,7 +142,7 @@ namespace MelleRio.UI.Droid
 
 		public override void OnDestroyView ()
 		{
-			if (_mapView != null) {
+			if (_map != null) {
 				// Save map zoom 
 				CameraPosition cp = _map.CameraPosition;
 				if (cp.Zoom != 0.0f) {

@@ -52,7 +52,7 @@ namespace MelleRio.UI.Droid
 			set
 			{
 				_aspectRatioWidth = value;
-				Invalidate();
+				RequestLayout();
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace MelleRio.UI.Droid
 			set
 			{
 				_aspectRatioHeight = value;
-				Invalidate();
+				RequestLayout();
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace MelleRio.UI.Droid
 			set
 			{
 				_disableAspectRatioRestriction = value;
-				Invalidate();
+				RequestLayout();
 			}
 		}
 

@@ -151,8 +151,8 @@ namespace MelleRio.UI.Droid
 
 		private void UpdateDefaultImageIfCurrentlyDisplayed()
 		{
-			// update the image scale if the image is a default image
-			if (IsDisplayingDefaultImage)
+			// update the image scale if the image is a default image whose bitmap is loaded
+			if (IsDisplayingDefaultImage && HasCurrentDrawable)
 			{
 				UpdateImageTranslationAndScale(MeasuredWidth, MeasuredHeight, _currentDrawableWidth, _currentDrawableHeight);
 			}
@@ -272,12 +272,8 @@ namespace MelleRio.UI.Droid
 
 				_scaleDetector.OnTouchEvent(e);
 
-				// when not scaling
-				if (!_isScaling && IsScaled)
-				{
-					// can pan image while zoomed in
-					_panAndClickDetector.OnTouchEvent(e);
-				}
+				// follows every touch, so that a tap clicks and a pan starts from this gesture's last touch
+				_panAndClickDetector.OnTouchEvent(e);
 
 				return true;
 			}
@@ -295,7 +291,11 @@ namespace MelleRio.UI.Droid
 
 		private void OnPan(float deltaX, float deltaY)
 		{
-			TryPostTranslate(deltaX, deltaY);
+			// can pan image while zoomed in, when not scaling
+			if (!_isScaling && IsScaled)
+			{
+				TryPostTranslate(deltaX, deltaY);
+			}
 		}
 
 		private void OnClick()

@@ -47,6 +47,7 @@ namespace QuasaDex.UI.Droid
         {
             Mvx.Trace("{0} {1}: OnHiddenChanged; hidden? {2}", this, this.GetHashCode(), hidden ? "Yes" : "No");
             base.OnHiddenChanged(hidden);
+            _wasFragmentVisibleBeforeDestroy = !hidden;
 
             if (hidden)
             {

@@ -446,7 +446,7 @@ namespace MelleRio.Core
 
 		private void OnEventRefreshMessageReceived()
 		{
-			if (!string.IsNullOrEmpty(Item.SnapshotUrl))
+			if (string.IsNullOrEmpty(Item.SnapshotUrl))
 			{
 				var newItem = _eventDataService.GetEvent(Item.AlarmId);
 

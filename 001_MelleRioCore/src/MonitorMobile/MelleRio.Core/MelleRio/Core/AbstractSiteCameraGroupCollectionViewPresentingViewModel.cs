@@ -129,6 +129,8 @@ namespace MelleRio.Core
 			var newCurrentCameras = new List<Camera> ();
 			if (this._visibleRows != null && this._visibleRows.Count <= this.Cameras.Count) {
 				foreach (var visibleRow in this._visibleRows) {
+					// the rows may still be those of an earlier, longer collection
+					if (visibleRow < 0 || visibleRow >= this.Cameras.Count) continue;
 					var sitecamgroup = this.Cameras[visibleRow];
 					if (sitecamgroup.Camera1 != null) {
 						newCurrentCameras.Add (sitecamgroup.Camera1);

@@ -142,6 +142,10 @@ namespace MelleRio.Core
 			var siteCameraGroupDictionary = new Dictionary<Site, List<SiteCameraGroup>>();
 
 			var count = 0;
+			if (sites.Count == 0)
+			{
+				UpdateCameraList(siteCameraGroupDictionary, sites);
+			}
 			
 			foreach (var site in sites)
 			{
@@ -156,9 +160,7 @@ namespace MelleRio.Core
 						siteCameraGroupDictionary.Add(site, groups);
 					}
 
-					count++;
-
-					if (count == sites.Count)
+					if (System.Threading.Interlocked.Increment(ref count) == sites.Count)
 					{
 						UpdateCameraList(siteCameraGroupDictionary, sites);
 					}
@@ -167,9 +169,7 @@ namespace MelleRio.Core
 				{
 					Mvx.Trace("Error while loading cameras for site {0}: {1}", site, exception);
 
-					count++;
-
-					if (count == sites.Count)
+					if (System.Threading.Interlocked.Increment(ref count) == sites.Count)
 					{
 						UpdateCameraList(siteCameraGroupDictionary, sites);
 					}
