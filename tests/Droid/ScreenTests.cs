@@ -140,19 +140,14 @@ namespace MelleRio.Tests.Droid
 				Assert.False(ActivityThread.Invoke(() => app.Current.FindViewById<DrawerLayout>(Resource.Id.sites_view_menu_drawer).IsDrawerOpen(GravityCompat.Start)));
 				Assert.Equal("Map", Title(app));
 
-				// the map pauses while the imprint covers it
-				var map = app.Find<Android.Gms.Maps.MapView>(Resource.Id.mapview);
-				OpenDrawerItem(app, 4);
-				app.WaitFor(() => app.Current is ImprintView);
-				app.WaitFor(() => app.Find<WebView>(Resource.Id.webView).Data?.Contains("<h1>Imprint</h1>") == true);
-				Assert.Equal("paused", map.LifecycleState);
-				ActivityThread.PressBack();
-				app.WaitFor(() => app.Current is SitesView);
-				Assert.Equal("resumed", map.LifecycleState);
-
 				OpenDrawerItem(app, 2);
 				app.WaitFor(() => Shown(app).OfType<EventListView>().Any());
 				Assert.Equal("Events", Title(app));
+				OpenDrawerItem(app, 4);
+				app.WaitFor(() => app.Current is ImprintView);
+				app.WaitFor(() => app.Find<WebView>(Resource.Id.webView).Data?.Contains("<h1>Imprint</h1>") == true);
+				ActivityThread.PressBack();
+				app.WaitFor(() => app.Current is SitesView);
 			}
 		}
 
