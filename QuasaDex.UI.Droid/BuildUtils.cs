@@ -11,7 +11,7 @@ namespace QuasaDex.UI.Droid
         /// </summary>
         public static void ExecuteStartingFrom(BuildVersionCodes versionCode, Action action)
         {
-            if ((int)Build.VERSION.SdkInt >= (int)versionCode)
+            if (Build.VERSION.SdkInt >= versionCode)
             {
                 action();
             }
@@ -24,7 +24,7 @@ namespace QuasaDex.UI.Droid
         /// </summary>
         public static void ExecuteUpUntil(BuildVersionCodes versionCode, Action belowVersion, Action fromVersion = null)
         {
-            if ((int)Build.VERSION.SdkInt > (int)versionCode)
+            if (Build.VERSION.SdkInt > versionCode)
             {
                 if (fromVersion != null)
                 {

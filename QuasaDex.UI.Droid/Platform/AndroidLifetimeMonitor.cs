@@ -54,7 +54,7 @@ namespace QuasaDex.UI.Droid
             }
             else if (_numberOfStartedActivities == 0)
             {
-                NotifyWillEnterForegroundBackground();
+                NotifyWillEnterForeground();
             }
 
             _numberOfStartedActivities++;
@@ -86,10 +86,10 @@ namespace QuasaDex.UI.Droid
         private void NotifyDidFinishLaunching()
         {
             var messenger = Mvx.Resolve<IMvxMessenger>();
-            messenger.Publish(new ApplicationFinishedLaunchingMessage(this));;
+            messenger.Publish(new ApplicationFinishedLaunchingMessage(this));
         }
 
-        private void NotifyWillEnterForegroundBackground()
+        private void NotifyWillEnterForeground()
         {
             var messenger = Mvx.Resolve<IMvxMessenger>();
             messenger.Publish(new ApplicationWillEnterForegroundMessage(this));
