@@ -46,7 +46,7 @@ namespace DroidHost
 				}
 			}
 			var root = FindRepoRoot();
-			var appFolder = Path.Combine(root, "002_MelleRioUIDroid");
+			var appFolder = Path.Combine(root, "MelleRio.UI.Droid");
 			dataFolder = Path.GetFullPath(dataFolder ?? Path.Combine(root, "run", "droidhost-data"));
 
 			SiteMonitorServer server = null;

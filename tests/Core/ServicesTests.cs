@@ -207,7 +207,7 @@ namespace MelleRio.Tests.Core
 		{
 			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", new QuasaDex.Shared.Security.CryptographyService().GenerateSHA1Hash("abc"));
 			var certificates = new QuasaDex.Shared.Security.CertificateDataService();
-			var data = File.ReadAllBytes(Path.Combine(Paths.Root, "002_MelleRioUIDroid/Assets/sitemonitor_ca.crt"));
+			var data = File.ReadAllBytes(Path.Combine(Paths.Root, "MelleRio.UI.Droid/Assets/sitemonitor_ca.crt"));
 			var certificate = certificates.CertificateFromCertFile("ca", data);
 			Assert.Contains("Site Monitor Test CA", certificate.Subject);
 			Assert.Same(certificate, certificates.CertificateFromCertFile("ca"));

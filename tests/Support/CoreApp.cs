@@ -90,7 +90,7 @@ namespace MelleRio.Tests
 			Mvx.RegisterSingleton<IAssetBundleService>(new Assets());
 			Mvx.LazyConstructAndRegisterSingleton<IPlatformPushService, Push>();
 			var certificates = new SelfSignedCertificateService();
-			certificates.RegisterSelfSignedCertificate(new X509Certificate(File.ReadAllBytes(Path.Combine(Paths.Root, "002_MelleRioUIDroid/Assets/sitemonitor_ca.crt"))));
+			certificates.RegisterSelfSignedCertificate(new X509Certificate(File.ReadAllBytes(Path.Combine(Paths.Root, "MelleRio.UI.Droid/Assets/sitemonitor_ca.crt"))));
 		}
 
 		public void Dispose()
@@ -184,7 +184,7 @@ namespace MelleRio.Tests
 
 		class Assets : AbstractAssetBundleService
 		{
-			public override string PathForAssetWithName(string assetName) { return Path.Combine(Paths.Root, "002_MelleRioUIDroid/Assets", assetName); }
+			public override string PathForAssetWithName(string assetName) { return Path.Combine(Paths.Root, "MelleRio.UI.Droid/Assets", assetName); }
 			public override Stream Open(string pathName) { return File.OpenRead(PathForAssetWithName(pathName)); }
 		}
 

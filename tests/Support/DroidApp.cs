@@ -35,7 +35,7 @@ namespace MelleRio.Tests
 			ActivityThread.Start(new StartOptions
 			{
 				AppAssembly = typeof(Setup).Assembly,
-				AppFolder = Path.Combine(Paths.Root, "002_MelleRioUIDroid"),
+				AppFolder = Path.Combine(Paths.Root, "MelleRio.UI.Droid"),
 				DataFolder = DataFolder,
 				IsTablet = _isTablet,
 				CrashOnUncaughtException = false
