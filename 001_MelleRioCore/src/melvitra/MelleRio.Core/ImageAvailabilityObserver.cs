@@ -1,7 +1,0 @@
-using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Plugins.Messenger;
-using Cirrious.MvvmCross.Plugins.Network.Reachability;
-
-namespace MelleRio.Core
-{
-}
