@@ -39,9 +39,9 @@ namespace MelleRio.Core
         private int GetCurrentCameraIndexInNewList(IList<Camera> newList) 
         {
             if (_cameras != null && newList != null && _listIndex < _cameras.Count) {
-                Camera someCamera = _cameras[_listIndex];
-                if (newList.Contains (someCamera)) {
-                    return newList.IndexOf (someCamera);
+                Camera currentCamera = _cameras[_listIndex];
+                if (newList.Contains (currentCamera)) {
+                    return newList.IndexOf (currentCamera);
                 }
             }
             return -1;

@@ -19,7 +19,7 @@ namespace MelleRio.Core
 		private readonly IDiskUsageAwareCameraRollService _cameraRollHelperService;
 
         private MvxSubscriptionToken _cameraDataUpdatedToken;
-        private MvxSubscriptionToken _saveCurrentImageToCameraRollToken;
+        private MvxSubscriptionToken _saveEventDataToCameraRollToken;
         private MvxSubscriptionToken _refreshedEventToken;
 
         private int initCount = 0;
@@ -57,8 +57,8 @@ namespace MelleRio.Core
             initCount++;
             Mvx.Trace("Init DetailViewModel shown " + initCount + " times");
 
-			var dispatchedOnMainThread = Mvx.Resolve<IMvxMainThreadDispatcher>();
-			dispatchedOnMainThread.RequestMainThreadAction(()=>
+			var dispatcher = Mvx.Resolve<IMvxMainThreadDispatcher>();
+			dispatcher.RequestMainThreadAction(()=>
 			{
                 Item = _eventDataService.GetEvent(alarmId);
             });
@@ -199,11 +199,7 @@ namespace MelleRio.Core
         {
             get
             {
-                var description =
-                    _item == null ? string.Empty : _item.Description;
-
-                return 
-                    description;
+                return _item == null ? string.Empty : _item.Description;
             }
         }
 
@@ -357,7 +353,7 @@ namespace MelleRio.Core
 			}
 		}
 
-		private void OnSaveCurrentImageToCameraRoll(EventViewModel.SaveEventDataToCameraRollMessage message)
+		private void OnSaveEventDataToCameraRoll(EventViewModel.SaveEventDataToCameraRollMessage message)
     	{
             //handle video and image attempts manually
 			if (_item.ClipUrl != null && _item.ClipUrl.Length > 0)
@@ -463,17 +459,17 @@ namespace MelleRio.Core
 		private void StartMonitoringSaveEventDataMessages()
 		{
 			var messenger = Mvx.Resolve<IMvxMessenger>();
-            _saveCurrentImageToCameraRollToken = messenger.Subscribe<EventViewModel.SaveEventDataToCameraRollMessage>(OnSaveCurrentImageToCameraRoll);
+            _saveEventDataToCameraRollToken = messenger.Subscribe<EventViewModel.SaveEventDataToCameraRollMessage>(OnSaveEventDataToCameraRoll);
 		}
 
 		private void StopMonitoringSaveEventDataMessages()
 		{
-			if (_saveCurrentImageToCameraRollToken != null)
+			if (_saveEventDataToCameraRollToken != null)
 			{
 				var messenger = Mvx.Resolve<IMvxMessenger>();
-                messenger.Unsubscribe<EventViewModel.SaveEventDataToCameraRollMessage>(_saveCurrentImageToCameraRollToken);
+                messenger.Unsubscribe<EventViewModel.SaveEventDataToCameraRollMessage>(_saveEventDataToCameraRollToken);
 
-                _saveCurrentImageToCameraRollToken = null;
+                _saveEventDataToCameraRollToken = null;
 			}
 		}
 		#endregion

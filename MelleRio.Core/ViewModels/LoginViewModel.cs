@@ -23,13 +23,13 @@ namespace MelleRio.Core
 
         #region ViewModel lifecycle
 
-        public LoginViewModel(IAlertService alertHelper,
+        public LoginViewModel(IAlertService alertService,
                               ILoginDataService loginDataService,
                               ILoginProcessService loginProcessService,
                               IPlatformPushService platformPushService,
 	                          ICleanupService cleanupService)
         {
-            _alertService = alertHelper;
+            _alertService = alertService;
             _loginDataService = loginDataService;
             _loginProcessService = loginProcessService;
             _platformPushService = platformPushService;

@@ -246,14 +246,14 @@ namespace MelleRio.Core
 		{
 			if (camera != null)
 			{
-				var vmPram = new CameraDetailViewModel.Input()
+				var input = new CameraDetailViewModel.Input()
 				{
 					SiteId = Site.SiteId,
 					VideoInputId = camera.VideoInputId
 				};
 
 				var dispatcher = Mvx.Resolve<IMvxViewDispatcher>();
-				var request = new MvxViewModelRequest(typeof(CameraDetailViewModel), new MvxBundle(vmPram.ToSimplePropertyDictionary()), null, null);
+				var request = new MvxViewModelRequest(typeof(CameraDetailViewModel), new MvxBundle(input.ToSimplePropertyDictionary()), null, null);
 				dispatcher.ShowViewModel(request);
 			}
 		}

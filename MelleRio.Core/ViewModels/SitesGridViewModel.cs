@@ -144,7 +144,7 @@ namespace MelleRio.Core
     {
       InvokeOnMainThread(() =>
       {
-        var newCameraIds = new List<Camera>();
+        var newCameras = new List<Camera>();
 
         var cameras = new ObservableCollection<SiteCameraPair>();
         foreach (var site in sortedSites)
@@ -157,7 +157,7 @@ namespace MelleRio.Core
               foreach (var cameraSiteCameraPair in cameraSiteCameraPairs)
               {
                 cameras.Add(cameraSiteCameraPair);
-                newCameraIds.Add(cameraSiteCameraPair.Camera);
+                newCameras.Add(cameraSiteCameraPair.Camera);
               }
             }
           }

@@ -54,11 +54,11 @@ namespace MelleRio.Core
 
     #region public methods
 
-    public SitesMapViewModel(ISiteDataService siteDataService, ISiteLocationService siteLocationService, IUserPreferencesService userService)
+    public SitesMapViewModel(ISiteDataService siteDataService, ISiteLocationService siteLocationService, IUserPreferencesService userPreferencesService)
     {
       _siteDataService = siteDataService;
       _siteLocationService = siteLocationService;
-      _preferencesService = userService;
+      _preferencesService = userPreferencesService;
 
 
     }
@@ -250,22 +250,22 @@ namespace MelleRio.Core
 
     private void OnLocateNewSite(LocateNewSiteMessage message)
     {
-      var sitesWithoutLocation = SitesWithoutLocation.FirstOrDefault(site => site.SiteId?.Equals(message.Site.SiteId) == true);
-      if (sitesWithoutLocation != null)
+      var siteWithoutLocation = SitesWithoutLocation.FirstOrDefault(site => site.SiteId?.Equals(message.Site.SiteId) == true);
+      if (siteWithoutLocation != null)
       {
-        SitesWithoutLocation.Remove(sitesWithoutLocation);
+        SitesWithoutLocation.Remove(siteWithoutLocation);
 
-        sitesWithoutLocation.Latitude = _mapCenterLatitude;
-        sitesWithoutLocation.Longitude = _mapCenterLongitude;
-        SiteLocationDidChange(sitesWithoutLocation);
+        siteWithoutLocation.Latitude = _mapCenterLatitude;
+        siteWithoutLocation.Longitude = _mapCenterLongitude;
+        SiteLocationDidChange(siteWithoutLocation);
 
-        _siteLocationService.UpdateLocationForSite(sitesWithoutLocation,
+        _siteLocationService.UpdateLocationForSite(siteWithoutLocation,
               () => {
                 Mvx.Trace("Success: UpdateLocationForSite ()");
                 var uiDispatcher = Mvx.Resolve<IMvxMainThreadDispatcher>();
                 uiDispatcher.RequestMainThreadAction(() =>
                 {
-                  SitesWithLocation.Add(sitesWithoutLocation);
+                  SitesWithLocation.Add(siteWithoutLocation);
                 });
               },
               (exception) => {
