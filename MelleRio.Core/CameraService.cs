@@ -43,9 +43,7 @@ namespace MelleRio.Core
 			var response = await _client.MakeRequestForStreamAsync(request);
 
 			// Deserialize response.
-			var list = _restHelperService.ParseResponseFromStringDataWithKey<List<Camera>>(response, "videoInput");
-
-			return list;
+			return _restHelperService.ParseResponseFromStringDataWithKey<List<Camera>>(response, "videoInput");
 		}
 
 		/// <summary>

@@ -38,9 +38,7 @@ namespace MelleRio.Core
 			var response = await _client.MakeRequestForStreamAsync(request);
 
 			// Deserialize response.
-			var list = _restHelperService.ParseResponseFromStringDataWithKey<List<EventItem>>(response, "alarm");
-
-			return list;
+			return _restHelperService.ParseResponseFromStringDataWithKey<List<EventItem>>(response, "alarm");
 		}
 	}
 }

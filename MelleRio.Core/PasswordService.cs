@@ -58,7 +58,7 @@ namespace MelleRio.Core
 			}
 			try {
 				var request = _restHelperService.CreateChangePasswordMvxRestRequest(password);
-				var requestResponse = await _client.MakeRequestForStreamAsync(request);
+				await _client.MakeRequestForStreamAsync(request);
 
 				onSucceeded.Invoke();
 			}

@@ -21,7 +21,7 @@ namespace MelleRio.Core
             {
                 request["alarmId"] = alarmId;
                 var presentationRequest = new Dictionary<string, string>();
-                presentationRequest.Add("ChangeTabPresentationKey", true.ToString());
+                presentationRequest.Add(PresentationKeys.ChangeTabPresentationKey, true.ToString());
                 viewModelRequest = new MvxViewModelRequest(typeof(EventListViewModel), new MvxBundle(request), new MvxBundle(presentationRequest), null);
             }
             else

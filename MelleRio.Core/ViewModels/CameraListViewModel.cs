@@ -342,7 +342,7 @@ namespace MelleRio.Core
         private void OnSucceeded(IList<Camera> list)
         {
             Mvx.Trace("Succeeded: {0} cameras found", list.Count);
-            UpdateAvailableCameras(list as IList<Camera>);
+            UpdateAvailableCameras(list);
             Site = _siteDataService.GetSite(Site.SiteId);
             isLoading = false;
 
