@@ -35,7 +35,7 @@ namespace MelleRio.UI.Droid
 			}
 		}
 
-		#region implemented abstract members of LoginDataService
+		#region overridden members of AbstractLoginDataService
 
 		public override string ServerUrl { get; set; }
 

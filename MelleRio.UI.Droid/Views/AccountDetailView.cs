@@ -47,7 +47,7 @@ namespace MelleRio.UI.Droid
 		}
 
 
-		#region Login view
+		#region Account view
 
 		private TextView _header;
 		private EditText _passwordValidationTextField;

@@ -12,7 +12,6 @@ using Cirrious.MvvmCross.Binding.Droid.Views;
 using Cirrious.MvvmCross.Droid.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using MelleRio.Core;
-using MenuItem = Android.Views.IMenuItem;
 
 namespace MelleRio.UI.Droid
 {
@@ -83,7 +82,7 @@ namespace MelleRio.UI.Droid
 			return result;
 		}
 
-		public override bool OnOptionsItemSelected (MenuItem item)
+		public override bool OnOptionsItemSelected (IMenuItem item)
 		{
 			if (item.ItemId == Resource.Id.cameraDetailFullscreenView_button_capture) {
 				if (this.ViewModel.SaveCurrentImageToCameraCommand.CanExecute ()) {

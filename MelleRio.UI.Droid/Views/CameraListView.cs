@@ -31,11 +31,11 @@ namespace MelleRio.UI.Droid {
         {
             base.OnCreateView (inflater, container, savedInstanceState);
 
-            var ignored = this.BindingInflate (Resource.Layout.CameraListView, container, false);
+            var view = this.BindingInflate (Resource.Layout.CameraListView, container, false);
 
             CreateBindings ();
 
-            _cameraListView = ignored.FindViewById <ListView> (Resource.Id.cameraListView);
+            _cameraListView = view.FindViewById <ListView> (Resource.Id.cameraListView);
             _cameraListView.DividerHeight = 0;
             _cameraListView.ScrollStateChanged += (sender, e) => {
                 if (e.ScrollState == ScrollState.Idle) {
@@ -48,7 +48,7 @@ namespace MelleRio.UI.Droid {
                 supportActionbar.Title = ViewModel.Title;
             }
 
-            return ignored;
+            return view;
         }
 
         private void CreateBindings ()

@@ -17,12 +17,12 @@ namespace MelleRio.UI.Droid {
 		{
 			base.OnCreateView (inflater, container, savedInstanceState);
 
-			View ignored = this.BindingInflate(Resource.Layout.InfoListView, container, false);
+			View view = this.BindingInflate(Resource.Layout.InfoListView, container, false);
 
-			var listView = ignored.FindViewById<MvxListView>(Resource.Id.infoListView);
+			var listView = view.FindViewById<MvxListView>(Resource.Id.infoListView);
 			listView.Adapter = new InfoListViewAdapter(base.Activity, (IMvxAndroidBindingContext)base.BindingContext);
 
-			return ignored;
+			return view;
 		}
 	}
 }

@@ -20,11 +20,11 @@ namespace MelleRio.UI.Droid {
         {
             base.OnCreateView (inflater, container, savedInstanceState);
 
-            var ignored = this.BindingInflate (Resource.Layout.SitesGridView, container, false);
+            var view = this.BindingInflate (Resource.Layout.SitesGridView, container, false);
 
             BindVisibleRowUpdates ();
 
-            _sitesGridView = ignored.FindViewById<GridView> (Resource.Id.sitesGridView);
+            _sitesGridView = view.FindViewById<GridView> (Resource.Id.sitesGridView);
             _sitesGridView.ScrollStateChanged += (sender, e) => {
                 if (e.ScrollState == ScrollState.Idle) {
                     UpdateVisibleRows ();
@@ -34,7 +34,7 @@ namespace MelleRio.UI.Droid {
             var configuration = Resources.Configuration;
             UpdateSitesGridViewColumns (configuration);
 
-            return ignored;
+            return view;
         }
 
         private void BindVisibleRowUpdates ()

@@ -171,13 +171,13 @@ namespace MelleRio.UI.Droid
 			if (!this._didZoomAllSitesToVisible) {
 				this._didZoomAllSitesToVisible = true;
 
-				var bounds = new LatLngBounds.Builder ();
+				var boundsBuilder = new LatLngBounds.Builder ();
 
 				foreach (var loc in msg.SiteLocations) {
-					bounds.Include (loc.ToLatLng ());
+					boundsBuilder.Include (loc.ToLatLng ());
 				}
 					
-				var boundsValue = bounds.Build ();
+				var boundsValue = boundsBuilder.Build ();
 				var cameraUpdate = CameraUpdateFactory.NewLatLngBounds (boundsValue, padding: 150);
 
 				try {

@@ -12,11 +12,11 @@ namespace QuasaDex.Shared.Security
 
 		#region ICryptographyService implementation
 
-		public string GenerateSHA1Hash (string obj)
+		public string GenerateSHA1Hash (string text)
 		{
 			var sha1 = SHA1.Create();
 			var encoder = new UTF8Encoding();
-			var inputBytes = encoder.GetBytes(obj);
+			var inputBytes = encoder.GetBytes(text);
 			var hash = sha1.ComputeHash(inputBytes);
 
 			var sb = new StringBuilder();

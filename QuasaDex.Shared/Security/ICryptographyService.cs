@@ -6,11 +6,11 @@ namespace QuasaDex.Shared.Security
 	public interface ICryptographyService
 	{
 		/// <summary>
-		/// Generates a SHA1 hash for an object.
+		/// Generates a SHA1 hash for a text.
 		/// </summary>
 		/// <returns>The SHA1 hash.</returns>
-		/// <param name="obj">Object.</param>
-		/// <exception cref="System.ArgumentNullException">obj cannot be null</exception>
-		string GenerateSHA1Hash(string obj);
+		/// <param name="text">Text.</param>
+		/// <exception cref="System.ArgumentNullException">text cannot be null</exception>
+		string GenerateSHA1Hash(string text);
 	}
 }

@@ -87,11 +87,11 @@ namespace MelleRio.UI.Droid
 				int width = MeasureSpec.GetSize(widthMeasureSpec);
 				int height = MeasureSpec.GetSize(heightMeasureSpec);
 
-				int height2 = width * _aspectRatioHeight / _aspectRatioWidth;
+				int heightForWidth = width * _aspectRatioHeight / _aspectRatioWidth;
 
 				int finalWidth, finalHeight;
 
-				if (height > 0 && height2 > height)
+				if (height > 0 && heightForWidth > height)
 				{
 					finalWidth = height * _aspectRatioWidth / _aspectRatioHeight;
 					finalHeight = height;
@@ -99,7 +99,7 @@ namespace MelleRio.UI.Droid
 				else
 				{
 					finalWidth = width;
-					finalHeight = height2;
+					finalHeight = heightForWidth;
 				}
 
 				base.OnMeasure(
