@@ -285,7 +285,7 @@ namespace MelleRio.UI.Droid
                         if (menu.FindItem(Resource.Id.menu_sites_grid_screenshot) != null)
                             bindingSet.Bind(new Action<object>(obj => { menu.FindItem(Resource.Id.menu_sites_grid_screenshot).SetEnabled(ViewModel.ScreenshotButtonEnabled); })).For("Object").To(vm => vm.ScreenshotButtonEnabled);
                         if (menu.FindItem(Resource.Id.menu_sites_grid_locate) != null)
-                            bindingSet.Bind(new Action<object>(obj => { menu.FindItem(Resource.Id.menu_sites_grid_locate).SetVisible(!((AbstractSiteLocatingViewModel)ViewModel).LocateSiteButtonHidden); })).For("Object").To(vm => vm.LocateSiteButtonHidden);
+                            bindingSet.Bind(new Action<object>(obj => { menu.FindItem(Resource.Id.menu_sites_grid_locate).SetVisible(!ViewModel.LocateSiteButtonHidden); })).For("Object").To(vm => vm.LocateSiteButtonHidden);
                         var eventsMenuItem = menu.FindItem(Resource.Id.menu_sites_grid_events);
                         if (eventsMenuItem != null)
                         {
@@ -401,7 +401,7 @@ namespace MelleRio.UI.Droid
             // The InfoListView is just displayed in the drawer, but we want to have it handled like a normal fragment when navigating
             if (requestType == typeof(InfoListViewModel))
             {
-                var fragment = (MvxFragment)regionPresenter.CreateFragment(request);
+                var fragment = regionPresenter.CreateFragment(request);
                 var transaction = SupportFragmentManager.BeginTransaction();
                 transaction.Replace(Resource.Id.sites_view_menu_drawer, fragment, InfoListViewFragmentTag);
                 transaction.Commit();
@@ -536,7 +536,7 @@ namespace MelleRio.UI.Droid
 
         private MvxFragment ShowRequestAsLeftRegionFragment(IMultiRegionPresenter regionPresenter, MvxViewModelRequest request, bool startNewStack = true, string actionBarTitle = null)
         {
-            var fragment = (MvxFragment)regionPresenter.CreateFragment(request);
+            var fragment = regionPresenter.CreateFragment(request);
             var transaction = SupportFragmentManager.BeginTransaction();
             if (startNewStack)
             {
@@ -556,7 +556,7 @@ namespace MelleRio.UI.Droid
 
         private MvxFragment ShowRequestAsRightRegionFragment(IMultiRegionPresenter regionPresenter, MvxViewModelRequest request)
         {
-            var fragment = (MvxFragment)regionPresenter.CreateFragment(request);
+            var fragment = regionPresenter.CreateFragment(request);
             var transaction = SupportFragmentManager.BeginTransaction();
             transaction.SetTransition(FragmentTransaction.TransitFragmentFade);
             _rightRegionFragmentHolder.ReplaceInTransaction(transaction, Resource.Id.sites_view_region2, fragment);
@@ -566,7 +566,7 @@ namespace MelleRio.UI.Droid
 
         private MvxFragment ShowRequestAsFullWidthFragment(IMultiRegionPresenter regionPresenter, MvxViewModelRequest request)
         {
-            var fragment = (MvxFragment)regionPresenter.CreateFragment(request);
+            var fragment = regionPresenter.CreateFragment(request);
             FindViewById(Resource.Id.sites_view_region1).Visibility = ViewStates.Visible;
             var transaction = SupportFragmentManager.BeginTransaction();
             transaction.SetTransition(FragmentTransaction.TransitFragmentFade);
@@ -597,7 +597,7 @@ namespace MelleRio.UI.Droid
 
         private void ShowLeftRegionSplit(IMultiRegionPresenter regionPresenter, MvxViewModelRequest request)
         {
-            var fragment = (MvxFragment)regionPresenter.CreateFragment(request);
+            var fragment = regionPresenter.CreateFragment(request);
             var transaction = SupportFragmentManager.BeginTransaction();
             _fullWidthFragmentHolder.HideInTransaction(SupportFragmentManager, transaction);
             _leftNavigationStack.PushFragment(transaction, fragment);

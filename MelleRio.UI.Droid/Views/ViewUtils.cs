@@ -35,7 +35,6 @@ namespace MelleRio.UI.Droid
 		public static float GetScreenWidthDp()
 		{
 			var context = Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-			Resources r = context.Resources;
 			// 1 dp = 1 px / (dpi / 160)
 			var manager = context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
 			var display = manager.DefaultDisplay;
@@ -49,7 +48,6 @@ namespace MelleRio.UI.Droid
 		public static float GetScreenHeightDp()
 		{
 			var context = Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-			Resources r = context.Resources;
 			// 1 dp = 1 px / (dpi / 160)
 			var manager = context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
 			var display = manager.DefaultDisplay;
@@ -63,16 +61,13 @@ namespace MelleRio.UI.Droid
 		public static int GetHalfScreenWidth()
 		{
 			var context = Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-			Resources r = context.Resources;
 			// 1 dp = 1 px / (dpi / 160)
 			var manager = context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
 			var display = manager.DefaultDisplay;
 			var outMetrics = new DisplayMetrics();
 			display.GetMetrics(outMetrics);
 
-			float density = r.DisplayMetrics.Density;
-			float dpWidth = outMetrics.WidthPixels/2;
-			return (int)dpWidth;
+			return outMetrics.WidthPixels / 2;
 		}
 	}
 }

@@ -198,7 +198,7 @@ namespace MelleRio.UI.Droid
 			{
 				if (_defaultImageWidthInPx > 0)
 				{
-					float scale = (float)_defaultImageWidthInPx / (float)_currentDrawableWidth;
+					float scale = (float)_defaultImageWidthInPx / _currentDrawableWidth;
 					CenterWithScaling(MeasuredWidth, MeasuredHeight, _currentDrawableWidth, _currentDrawableHeight, scale);
 				}
 				else

@@ -25,9 +25,7 @@ namespace QuasaDex.Shared.Network
 				network[i] = (byte)(ip[i] & subnet[i]);
 			}
 
-			IPAddress bNetwork = new IPAddress(network);
-			Boolean bEquals = subnetMask.Equals(bNetwork);
-			return bEquals;
+			return subnetMask.Equals(new IPAddress(network));
 		}
 
 
